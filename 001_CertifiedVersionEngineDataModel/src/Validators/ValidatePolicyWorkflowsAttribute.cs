@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using CertifiedVersionEngine.DataModel.RulesEngine.Actions;
+using Newtonsoft.Json;
+using RulesEngine.Actions;
+using RulesEngine.Models;
+
+namespace CertifiedVersionEngine.DataModel.Validators
+{
+    /// <summary>
+    /// Checks rule workflows by name, rules and policy fail procedures; subclasses choose the names
+    /// and whether no workflows is allowed.
+    /// </summary>
+    public abstract class ValidatePolicyWorkflowsAttribute : ValidationAttribute
+    {
+        protected abstract bool AllowNullOrEmptyWorkflows();
+        protected abstract Type WorkflowNameValidatorType();
+
+        protected override ValidationResult IsValid(object value, ValidationContext validationContext)
+        {
+            if (value is IEnumerable<WorkflowRules> ruleWorkflows && ruleWorkflows.Any())
+            {
+                foreach (var workflow in ruleWorkflows)
+                {
+                    try
+                    {
+                        // Enum.Parse is case-sensitive and also takes numeric strings, so "0"
+                        // passes as a name.
+                        Enum.Parse(WorkflowNameValidatorType(), workflow.WorkflowName);
+                    }
+                    catch
+                    {
+                        // Stops at the first bad workflow, so only one error is ever reported.
+                        return new ValidationResult(ErrorMessage ?? $"'WorkflowName' \"{workflow.WorkflowName}\" must be one of \"{string.Join("\", \"", Enum.GetNames(WorkflowNameValidatorType()))}\"");
+                    }
+
+                    if (workflow.Rules == null || !workflow.Rules.Any())
+                    {
+                        return new ValidationResult(ErrorMessage ?? "Workflow 'Rules' cannot be null or empty");
+                    }
+
+                    var validate = ValidateRules(workflow.Rules);
+                    if (validate != ValidationResult.Success)
+                    {
+                        return validate;
+                    }
+                }
+            }
+            else if (!AllowNullOrEmptyWorkflows())
+            {
+                return new ValidationResult(ErrorMessage ?? $"'{validationContext.DisplayName}' cannot be null or empty");
+            }
+
+            return ValidationResult.Success;
+        }
+
+        private ValidationResult ValidateRules(IEnumerable<Rule> rules)
+        {
+            foreach (var rule in rules)
+            {
+                var validationResult = ValidateRule(rule);
+                if (validationResult != ValidationResult.Success)
+                {
+                    return validationResult;
+                }
+            }
+
+            return ValidationResult.Success;
+        }
+
+        /// <summary>
+        /// Checks the rule's actions first, then walks its child rules depth first.
+        /// </summary>
+        private ValidationResult ValidateRule(Rule rule)
+        {
+            if (rule.Actions != null)
+            {
+                var validationResult = ValidateActions(rule.Actions);
+                if (validationResult != ValidationResult.Success)
+                {
+                    return validationResult;
+                }
+            }
+
+            if (rule.Rules != null)
+            {
+                return ValidateRules(rule.Rules);
+            }
+
+            return ValidationResult.Success;
+        }
+
+        private ValidationResult ValidateActions(Dictionary<global::RulesEngine.Enums.ActionTriggerType, ActionInfo> actions)
+        {
+            // Only policy fail actions are checked; other action names pass as they stand.
+            var actionContexts = actions.Where(x => x.Value.Name == PolicyFailAction.GetActionName())
+                .Select(x => new ActionContext(x.Value.Context, null))
+                .ToList();
+
+            if (!actionContexts.Any())
+            {
+                return ValidationResult.Success;
+            }
+
+            foreach (var actionContext in actionContexts)
+            {
+                string policyProceduresString = null;
+
+                try
+                {
+                    // GetContext throws ArgumentException when the key is absent, reported here as
+                    // a missing context.
+                    policyProceduresString = actionContext.GetContext<string>(PolicyFailAction.GetContextName());
+                }
+                catch (ArgumentException)
+                {
+                    return new ValidationResult(ErrorMessage ?? $"'{PolicyFailAction.GetActionName()}' action does not have required context '{PolicyFailAction.GetContextName()}'");
+                }
+
+                // Other JSON errors are not caught here and go to the caller.
+                var policyProcedures = JsonConvert.DeserializeObject<PolicyProcedures>(policyProceduresString);
+                var context = new ValidationContext(policyProcedures);
+                var results = new List<ValidationResult>();
+                // True checks every property, including the nested procedure list.
+                Validator.TryValidateObject(policyProcedures, context, results, true);
+
+                if (results.Count > 0)
+                {
+                    // Only the first error is returned.
+                    return results[0];
+                }
+            }
+
+            return ValidationResult.Success;
+        }
+    }
+}
