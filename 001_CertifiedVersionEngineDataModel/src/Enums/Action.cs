@@ -15,6 +15,8 @@ namespace CertifiedVersionEngine.DataModel.Enums
         [EnumMember(Value = "warn")]
         Warn,
         [EnumMember(Value = "block")]
-        Block
+        Block,
+        [EnumMember(Value = "notActionable")]
+        NotActionable
     }
 }

@@ -92,11 +92,13 @@ namespace CertifiedVersionEngine.DataModel.Validators
             return ValidationResult.Success;
         }
 
-        private ValidationResult ValidateActions(Dictionary<global::RulesEngine.Enums.ActionTriggerType, ActionInfo> actions)
+        private ValidationResult ValidateActions(RuleActions actions)
         {
-            // Only policy fail actions are checked; other action names pass as they stand.
-            var actionContexts = actions.Where(x => x.Value.Name == PolicyFailAction.GetActionName())
-                .Select(x => new ActionContext(x.Value.Context, null))
+            // Only policy fail actions are checked, on success or on failure; other action names
+            // pass as they stand.
+            var actionContexts = new[] { actions.OnSuccess, actions.OnFailure }
+                .Where(x => x != null && x.Name == PolicyFailAction.GetActionName())
+                .Select(x => new ActionContext(x.Context, null))
                 .ToList();
 
             if (!actionContexts.Any())

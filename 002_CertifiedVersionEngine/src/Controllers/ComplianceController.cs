@@ -3,7 +3,7 @@ using CertifiedVersionEngine.DataModel.Enums;
 using CertifiedVersionEngine.DataModel.HttpApi;
 using CertifiedVersionEngine.Models;
 using CertifiedVersionEngine.PolicyHandler;
-using CertifiedVersionEngine.VersionEngine;
+using CertifiedVersionEngine.VersionHandler;
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;
 using DatabaseServer = CertifiedVersionEngine.DataModel.Database;

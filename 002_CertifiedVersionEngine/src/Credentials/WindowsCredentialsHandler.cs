@@ -11,7 +11,7 @@ namespace CertifiedVersionEngine.Credentials
         public ProxyCredentials GetCredentials(string target)
         {
             var credential = CredentialManager.GetICredential(target, CredentialType.Generic) ??
-                             CredentialManager.GetICredential(target, CredentialType.DomainPassword);
+                             CredentialManager.GetICredential(target, CredentialType.Windows);
 
             if (credential != null)
             {

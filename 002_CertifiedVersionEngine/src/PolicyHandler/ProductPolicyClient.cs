@@ -178,7 +178,7 @@ namespace CertifiedVersionEngine.PolicyHandler
             {
                 policy = JsonConvert.DeserializeObject<Policy>(policyJson);
             }
-            catch (JsonSerializationException exception)
+            catch (JsonException exception)
             {
                 Log.Debug($"Error while deserializing the contents of '{fileName}'.");
                 var customProperties = new Dictionary<string, string>
@@ -201,7 +201,7 @@ namespace CertifiedVersionEngine.PolicyHandler
 
             try
             {
-                Validator.ValidateObject(policy, policyValidationContext);
+                Validator.ValidateObject(policy, policyValidationContext, true);
             }
             catch (ValidationException exception)
             {

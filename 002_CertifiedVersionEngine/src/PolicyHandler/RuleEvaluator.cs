@@ -8,6 +8,7 @@ using Serilog;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Dynamic.Core.Exceptions;
+using RulesEngine.Exceptions;
 using System.Threading.Tasks;
 
 namespace CertifiedVersionEngine.PolicyHandler
@@ -34,7 +35,6 @@ namespace CertifiedVersionEngine.PolicyHandler
             System.Guid featureToken = _usageDataService.FeatureEnterEvent(Feature.OperatingSystemRuleEvaluation);
 
             var engine = new RulesEngine.RulesEngine(rules.ToArray(),
-                null,
                 _ruleEvaluationSettings.Settings);
 
             List<RuleResultTree> resultList = null;
@@ -44,7 +44,7 @@ namespace CertifiedVersionEngine.PolicyHandler
                 resultList = await engine
                     .ExecuteAllRulesAsync(operatingSystemWorkflow.ToString(), operatingSystem);
             }
-            catch (ParseException e)
+            catch (RuleException e)
             {
                 Log.Information(e.Message);
                 complianceResult = new ComplianceResult
@@ -74,7 +74,6 @@ namespace CertifiedVersionEngine.PolicyHandler
             System.Guid featureToken = _usageDataService.FeatureEnterEvent(Feature.DatabaseServerRuleEvaluation);
 
             var engine = new RulesEngine.RulesEngine(rules.ToArray(),
-                null,
                 _ruleEvaluationSettings.Settings);
 
             var complianceResult = new ComplianceResult();
@@ -84,7 +83,7 @@ namespace CertifiedVersionEngine.PolicyHandler
                 resultList = await engine
                     .ExecuteAllRulesAsync(databaseServerWorkflow.ToString(), database);
             }
-            catch (ParseException e)
+            catch (RuleException e)
             {
                 Log.Information(e.Message);
                 complianceResult.Result = ComplianceResult.ResultType.Error;

@@ -41,7 +41,7 @@ namespace CertifiedVersionEngine.VersionHandler
             // The exit event is only raised on the success path; an exception after this point
             // leaves the feature event without its exit.
             var usageEventId = _usageDataService.FeatureEnterEvent(Feature.RuntimeEvent_ReadOperatingSystem_Runtime, null);
-            var windowsVersion = new Windows { Architecture = _runtimeInfo.OsArchitecture };
+            var windowsVersion = new DataModel.Windows { Architecture = _runtimeInfo.OsArchitecture };
             var registryValues = _windowsRegistryClient.GetValuesFromSingleKey(
                 WindowsVersionEngineSettings.LocalMachineRegistryHive,
                 WindowsVersionEngineSettings.WindowsCurrentVersionRegistrySubKey,
@@ -68,22 +68,25 @@ namespace CertifiedVersionEngine.VersionHandler
 
         public OperatingSystemWorkflow LoadOperatingSystemWorkflow()
         {
-            return OperatingSystemWorkflow.NotApplicable;
-        }
-
-        public DatabaseServerWorkflow LoadDatabaseServerWorkflow(string databaseServerWorkflow)
-        {
-            return DatabaseServerWorkflow.NotApplicable;
+            return OperatingSystemWorkflow.Windows;
         }
 
         /// <summary>
-        /// Only NotApplicable produces a database, and always as an OracleDatabase; any other
-        /// workflow returns null.
+        /// The platform string names the workflow; a name that is not a DatabaseServerWorkflow
+        /// member throws.
+        /// </summary>
+        public DatabaseServerWorkflow LoadDatabaseServerWorkflow(string databaseServerWorkflow)
+        {
+            return Enum.Parse<DatabaseServerWorkflow>(databaseServerWorkflow);
+        }
+
+        /// <summary>
+        /// Only Oracle produces a database, as an OracleDatabase; any other workflow returns null.
         /// </summary>
         public Database LoadDatabaseServerVersion(DatabaseServerWorkflow databaseServerWorkflow, string version)
         {
             Database database = null;
-            if(databaseServerWorkflow == DatabaseServerWorkflow.NotApplicable)
+            if(databaseServerWorkflow == DatabaseServerWorkflow.Oracle)
             {
                 // new Version throws on null, empty or malformed text such as "12", which has no
                 // minor part.
@@ -156,7 +159,7 @@ namespace CertifiedVersionEngine.VersionHandler
             return 0;
         }
 
-        private static void LogWindowsVersion(Windows windowsVersion)
+        private static void LogWindowsVersion(DataModel.Windows windowsVersion)
         {
             Log.Debug("Detected Windows version info:");
             Log.Debug($"MajorVersionNumber={windowsVersion.MajorVersionNumber}");
