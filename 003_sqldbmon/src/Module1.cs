@@ -8,50 +8,41 @@ using sqldbmon;
 
 internal partial class Module1
 {
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern uint WM_BRING_TO_FRONT();
+	internal static uint WM_BRING_TO_FRONT() => NativeHost.WM_BRING_TO_FRONT();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_dump_core(sm_procentry_t* p0, win32_errdesc_t* p1);
+	internal unsafe static int pcbs_dump_core(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_dump_core(p0, p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_scan_for_processes(sm_procentry_t* p0, uint p1, int p2, uint* p3, win32_errdesc_t* p4);
+	internal unsafe static int pcbs_scan_for_processes(sm_procentry_t* p0, uint p1, int p2, uint* p3, win32_errdesc_t* p4) => NativeHost.pcbs_scan_for_processes(p0, p1, p2, p3, p4);
 
 	[DllImport("kernel32.dll", EntryPoint = "LocalFree", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern void* LocalFree(void* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_deinstrument(sm_procentry_t* p0, win32_errdesc_t* p1);
+	internal unsafe static int pcbs_deinstrument(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_deinstrument(p0, p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void smipc_finalize();
+	internal static void smipc_finalize() => NativeHost.smipc_finalize();
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void split_path(char* p0, char* p1, uint p2, char* p3, uint p4);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void smipc_close_connection(uint p0);
+	internal static void smipc_close_connection(uint p0) => NativeHost.smipc_close_connection(p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_start_monitoring(sm_procentry_t* p0, log_level_e p1, int p2, win32_errdesc_t* p3);
+	internal unsafe static int pcbs_start_monitoring(sm_procentry_t* p0, log_level_e p1, int p2, win32_errdesc_t* p3) => NativeHost.pcbs_start_monitoring(p0, p1, p2, p3);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern int IsXpertEnabled();
+	internal static int IsXpertEnabled() => NativeHost.IsXpertEnabled();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern int smipc_exists(uint p0);
+	internal static int smipc_exists(uint p0) => NativeHost.smipc_exists(p0);
 
 	[DllImport("msvcrt.dll", EntryPoint = "tolower", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -68,30 +59,26 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern uint GetTempPathW(uint p0, char* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_stop_monitoring(sm_procentry_t* p0, win32_errdesc_t* p1);
+	internal unsafe static int pcbs_stop_monitoring(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_stop_monitoring(p0, p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int pcbs_launch_process(char* p0, char* p1, uint* p2, log_level_e p3, win32_errdesc_t* p4);
+	internal unsafe static int pcbs_launch_process(char* p0, char* p1, uint* p2, log_level_e p3, win32_errdesc_t* p4) => NativeHost.pcbs_launch_process(p0, p1, p2, p3, p4);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void get_cmdline_args_only(char* p0, char* p1, int p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void smipc_initialize();
+	internal static void smipc_initialize() => NativeHost.smipc_initialize();
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("msvcrt.dll", EntryPoint = "_wcsnicmp", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	internal unsafe static extern int wcsnicmp(char* p0, char* p1, uint p2);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int save_process_list(char* p0, a.ad* p1, uint p2, win32_errdesc_t* p3);
+	internal unsafe static int save_process_list(char* p0, a.ad* p1, uint p2, win32_errdesc_t* p3) => NativeHost.save_process_list(p0, p1, p2, p3);
 
 	[DllImport("user32.dll", EntryPoint = "SetForegroundWindow", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -106,13 +93,11 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int OraCharsetToUtf16(sbyte* p0, uint p1, char* p2, uint p3, short p4);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int check_installation_integrity(win32_errdesc_t* p0);
+	internal unsafe static int check_installation_integrity(win32_errdesc_t* p0) => NativeHost.check_installation_integrity(p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint check_dual_running(win32_errdesc_t* p0);
+	internal unsafe static uint check_dual_running(win32_errdesc_t* p0) => NativeHost.check_dual_running(p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -128,9 +113,8 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void CollectSysteProfile(long p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void StartReactive();
+	internal static void StartReactive() => NativeHost.StartReactive();
 
 	[DllImport("kernel32.dll", EntryPoint = "VerifyVersionInfoW", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -151,10 +135,9 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern uint GetLastError();
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static extern bool IsInternetAvailable();
+	internal static bool IsInternetAvailable() => NativeHost.IsInternetAvailable();
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -168,13 +151,11 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* @new(uint p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void OptInReactive([MarshalAs(UnmanagedType.U1)] bool p0);
+	internal static void OptInReactive([MarshalAs(UnmanagedType.U1)] bool p0) => NativeHost.OptInReactive(p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void StopReactive();
+	internal static void StopReactive() => NativeHost.StopReactive();
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -238,6 +219,23 @@ internal partial class Module1
 		{
 			(int)pid,
 			(IntPtr)((void*)logout_info)
+		});
+	}
+
+	/// <summary>
+	/// Posts one piece of captured statement text to the main form's UI thread without waiting.
+	/// token_type 0 is a keyword, 1 a string literal and any other value plain text.
+	/// </summary>
+	internal static void report_event_data(uint pid, string text, int token_type, int has_unicode, int session_id)
+	{
+		MainForm mainForm = MainForm.GetMainForm();
+		mainForm.BeginInvoke(new SqlMonEventDataDispatcherDelegate(mainForm.DispatchCapturedEvent), new object[]
+		{
+			text,
+			(int)pid,
+			token_type,
+			has_unicode,
+			session_id
 		});
 	}
 
@@ -341,6 +339,28 @@ internal partial class Module1
 			return;
 		}
 		*value = 0.0;
+	}
+
+	/// <summary>
+	/// Whether usage data is being collected; changed only through QuestRISetEnabled.
+	/// </summary>
+	internal static bool ov;
+
+	/// <summary>
+	/// Opts in to usage data and starts its collection.
+	/// </summary>
+	internal static void vi([MarshalAs(UnmanagedType.U1)] bool aValue)
+	{
+		OptInReactive(aValue);
+		StartReactive();
+	}
+
+	/// <summary>
+	/// Stops usage data collection.
+	/// </summary>
+	internal static void vj()
+	{
+		StopReactive();
 	}
 
 	/// <summary>

@@ -304,6 +304,13 @@ namespace sqldbmon {
             this.NotifyDisplayAccessChange();
         }
 
+        /// <summary>
+        /// Puts the selected text on the clipboard, or all of it when nothing is selected.
+        /// </summary>
+        public void CopyToClipboard() {
+            Clipboard.SetText(this.HasSelected() ? this.txtSQL.SelectedText : this.txtSQL.Text);
+        }
+
         public unsafe void RegisterSession(exch_server_login_t* login_info) {
         }
 

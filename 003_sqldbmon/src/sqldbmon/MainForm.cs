@@ -980,9 +980,9 @@ namespace sqldbmon
         /// </summary>
         protected override unsafe void WndProc(ref Message msg)
         {
-            if (msg.Msg == (int)NativeMethods.WM_BRING_TO_FRONT())
+            if (msg.Msg == (int)global::Module1.WM_BRING_TO_FRONT())
             {
-                NativeMethods.SetForegroundWindow((HWND__*)msg.HWnd.ToPointer());
+                global::Module1.SetForegroundWindow((HWND__*)msg.HWnd.ToPointer());
             }
             else
             {
@@ -1008,7 +1008,7 @@ namespace sqldbmon
         public unsafe void DispatchSessionStart(int pid, exch_server_login_t* login_info)
         {
             m_DisplayControl.DispatchSessionStart(pid, login_info);
-            NativeMethods.LocalFree(login_info);
+            global::Module1.LocalFree(login_info);
         }
         /// <summary>
         /// This takes ownership of logout_info and frees it with LocalFree after dispatch, the same
@@ -1017,7 +1017,7 @@ namespace sqldbmon
         public unsafe void DispatchSessionEnd(int pid, exch_logout_t* logout_info)
         {
             m_DisplayControl.DispatchSessionEnd(pid, logout_info);
-            NativeMethods.LocalFree(logout_info);
+            global::Module1.LocalFree(logout_info);
         }
 
         /// <summary>
@@ -1304,7 +1304,7 @@ namespace sqldbmon
         /// </summary>
         private void FormClosedHandler(object sender, FormClosedEventArgs e)
         {
-            NativeMethods.QuestRIStop();
+            global::Module1.QuestRIStop();
             this.DeinstrumentAll();
             this.SaveWindowData();
         }

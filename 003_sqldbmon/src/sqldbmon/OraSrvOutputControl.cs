@@ -428,6 +428,17 @@ namespace sqldbmon
                 ShowSessionData(session);
         }
         /// <summary>
+        /// Native entry point: the login record's times are Unix seconds, as in DeactivateSession.
+        /// </summary>
+        public unsafe void RegisterSession(exch_server_login_t* login_info)
+        {
+            RegisterSession((int)login_info->session_id, login_info->sid, login_info->serial,
+                            new string(login_info->user_name), new string(login_info->machine),
+                            new string(login_info->application), new string(login_info->program),
+                            new string(login_info->os_user), Module1.ConvertUnixTime((int)login_info->login_time),
+                            login_info->successful != 0);
+        }
+        /// <summary>
         /// Native entry point: the pointer must be non-null and point at a valid exch_logout_t.
         /// Both 64-bit fields are cut to int, so values beyond int range wrap.
         /// </summary>

@@ -38,7 +38,7 @@ namespace sqldbmon
                 InitializeComponent();
                 // The IPC layer is set up only after the designer layout succeeds; Finalize makes
                 // the matching smipc_finalize call.
-                Module1.smipc_initialize();
+                global::Module1.smipc_initialize();
                 m_DefaultTabIndex = 0;
                 initSucceeded = true;
             }
@@ -61,7 +61,7 @@ namespace sqldbmon
                 components.Dispose();
             }
 
-            Module1.smipc_finalize();
+            global::Module1.smipc_finalize();
         }
         // the Windows Forms Designer requires this method
         private void InitializeComponent()
@@ -246,6 +246,24 @@ namespace sqldbmon
             }
         }
 
+        /// <summary>
+        /// Each event starts with a separator line on the pid's page, unless its output is paused.
+        /// </summary>
+        public void DispatchEventStart(int pid, int session_id)
+        {
+            TabPage hostPage = this.FindTabByPid(pid);
+            if (hostPage != null && hostPage.Tag != null)
+            {
+                var tag = (ProcessPageTag)hostPage.Tag;
+                if (!tag.OutputPaused())
+                {
+                    this.PerformAppendFormattedText(session_id, tag, m_SeparatorFont, Color.Gray, m_EventSeparator);
+                    this.PerformAppendText(session_id, tag, System.Environment.NewLine);
+                    this.NotifyDisplayAccessChange();
+                }
+            }
+        }
+
         public void DispatchEventEnd(int pid, int session_id)
         {
             TabPage hostPage = this.FindTabByPid(pid);
@@ -353,6 +371,20 @@ namespace sqldbmon
             if (dispAccessChanged != null)
             {
                 dispAccessChanged();
+            }
+        }
+        private void PerformAppendFormattedText(int session_id, ProcessPageTag tag, Font font, Color color, string text)
+        {
+            if (!tag.OutputPaused())
+            {
+                ((ISqlMonOutput) tag.GetUserControl()).AppendFormattedText(session_id, font, color, text);
+            }
+        }
+        private void PerformAppendText(int session_id, ProcessPageTag tag, string text)
+        {
+            if (!tag.OutputPaused())
+            {
+                ((ISqlMonOutput) tag.GetUserControl()).AppendText(session_id, text);
             }
         }
         private unsafe void PerformAppendSession(ProcessPageTag tag, exch_server_login_t* login_info)
@@ -543,7 +575,7 @@ namespace sqldbmon
                     // The connection for the ended process is closed before its tab is dropped; a
                     // pid that is in the list but inactive is treated the same as one that is
                     // missing.
-                    Module1.smipc_close_connection((uint)pid);
+                    global::Module1.smipc_close_connection((uint)pid);
                     // Entry not found or entry is not active
                     tbcHost.TabPages.Remove(tabPg);
                 }
@@ -572,7 +604,7 @@ namespace sqldbmon
                         // tab.
                         if (!stillActive)
                         {
-                            Module1.smipc_close_connection((uint)pid);
+                            global::Module1.smipc_close_connection((uint)pid);
                             // Not found, remove it:
                             UserControl hostControl = tag.GetUserControl();
                             if (hostControl != null)

@@ -9,6 +9,14 @@ namespace sqldbmon
     {
         private static string m_OutputOptionsFileName = "output_settings.smn";
 
+        /// <summary>
+        /// The file the preferences are kept in, in the application data folder.
+        /// </summary>
+        internal static string FileName
+        {
+            get { return m_OutputOptionsFileName; }
+        }
+
         private OutputOptions(OutputOptions o)
         {
         }
