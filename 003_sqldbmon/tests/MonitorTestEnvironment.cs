@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,6 +21,49 @@ namespace sqldbmon.Tests
         public string Folder { get; } = Path.Combine(Path.GetTempPath(), "sqldbmon-tests-" + Guid.NewGuid().ToString("N"));
         public string AppData => AppDataDir.AppDataFolder();
         private readonly List<Form> m_Forms = new List<Form>();
+        private readonly List<Process> m_Clients = new List<Process>();
+
+        public static string DbClientPath => typeof(MonitorTestEnvironment).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>()
+            .Single(attribute => attribute.Key == "DbClient").Value;
+
+        /// <summary>
+        /// Starts a stand-in database client on the given input and waits until it has made itself
+        /// known.
+        /// </summary>
+        public Process StartClient(string name, string input, bool server = false)
+        {
+            string inputFile = Path.Combine(Folder, name + "-" + Guid.NewGuid().ToString("N") + ".sql");
+            File.WriteAllText(inputFile, input);
+            Process client = Process.Start(new ProcessStartInfo(DbClientPath, $"--name {name} {(server ? "--server " : "")}\"{inputFile}\"") { UseShellExecute = false });
+            m_Clients.Add(client);
+            Assert.True(Pump(() => File.Exists(Path.Combine(Folder, "clients", client.Id.ToString()))), "the client made itself known");
+            return client;
+        }
+
+        /// <summary>
+        /// Acts on the next dialog of this kind once it is shown, for the modal dialogs the
+        /// commands open.
+        /// </summary>
+        public static void OnDialog(Func<Form, bool> isDialog, Action<Form> act)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && isDialog(form));
+                if (dialog != null)
+                {
+                    timer.Stop();
+                    timer.Dispose();
+                    act(dialog);
+                }
+            };
+            timer.Start();
+        }
+
+        public static void AnswerMessageBox(DialogResult answer)
+        {
+            OnDialog(form => form.GetType().Name.Contains("MessageBox"), form => form.DialogResult = answer);
+        }
 
         public MonitorTestEnvironment()
         {
@@ -72,6 +117,13 @@ namespace sqldbmon.Tests
 
         public void Dispose()
         {
+            foreach (Process client in m_Clients)
+            {
+                if (!client.HasExited)
+                {
+                    client.Kill();
+                }
+            }
             foreach (Form form in m_Forms)
             {
                 if (!form.IsDisposed)

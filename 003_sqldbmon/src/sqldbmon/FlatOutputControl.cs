@@ -287,15 +287,19 @@ namespace sqldbmon {
         }
 
         /// <summary>
-        /// Moving the caret to the end before setting colour and font makes the styling apply only
-        /// to the inserted text, not to earlier output. If the user has moved the selection, this
-        /// still appends at the end.
+        /// The text is inserted at the end and then selected to set its colour and font, so the
+        /// styling applies only to the inserted text, not to earlier output (styling an empty
+        /// selection before inserting is lost under Mono). If the user has moved the selection,
+        /// this still appends at the end, and the caret is left there.
         /// </summary>
         public void AppendFormattedText(int sessionID, Font font, Color color, string text) {
-            this.txtSQL.SelectionStart = this.txtSQL.Text.Length;
+            int start = this.txtSQL.Text.Length;
+            this.txtSQL.SelectionStart = start;
+            this.txtSQL.SelectedText = text;
+            this.txtSQL.Select(start, this.txtSQL.Text.Length - start);
             this.txtSQL.SelectionColor = color;
             this.txtSQL.SelectionFont = font;
-            this.txtSQL.SelectedText = text;
+            this.txtSQL.Select(this.txtSQL.Text.Length, 0);
             this.NotifyDisplayAccessChange();
         }
 

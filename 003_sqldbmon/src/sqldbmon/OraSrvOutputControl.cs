@@ -415,8 +415,8 @@ namespace sqldbmon
             // Add the session to the sessions list and sort the list based on login time
             m_Sessions.Add(session);
             // Re-sorting the whole list on each add keeps order correct even when sessions arrive
-            // out of login-time order.
-            m_Sessions.Sort(new Comparison<OracleServerSession>(Module1.CompareSessionLoginTimes));
+            // out of login-time order; newest first, as the session chooser's note says.
+            m_Sessions.Sort(new Comparison<OracleServerSession>(global::Module1.CompareByLoginTimeDescending));
 
             // Add a text control associated with the new session
             m_TextControlMap.AddTextCtrl(session, pnlHost, delegate() { NotifyDisplayAccessChange(); });

@@ -25,6 +25,10 @@ namespace sqldbmon
     internal static unsafe class NativeHost
     {
         private static readonly Dictionary<uint, TcpClient> m_Connections = new Dictionary<uint, TcpClient>();
+        // The list the last scan filled, as the native half keeps it: an entry is marked inactive
+        // when its monitored process ends.
+        private static sm_procentry_t* m_List;
+        private static uint m_ListCount;
         private static readonly HashSet<string> m_Keywords = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "select", "from", "where", "insert", "into", "values", "update", "set", "delete", "and", "or", "not",
@@ -259,6 +263,8 @@ namespace sqldbmon
                 found++;
             }
             *count = found;
+            m_List = list;
+            m_ListCount = found;
             return 1;
         }
 
@@ -348,6 +354,24 @@ namespace sqldbmon
             {
             }
             Log(string.Format("Connection to process {0} closed.", pid));
+            for (int attempt = 0; attempt < 20 && IsAlive(pid); attempt++)
+            {
+                Thread.Sleep(100);
+            }
+            if (!IsAlive(pid))
+            {
+                lock (m_Connections)
+                {
+                    for (uint i = 0; i < m_ListCount; i++)
+                    {
+                        if (m_List[i].pid == pid)
+                        {
+                            m_List[i].active = 0;
+                        }
+                    }
+                    m_Connections.Remove(pid);
+                }
+            }
         }
 
         private static void Dispatch(uint pid, string[] fields)
@@ -388,6 +412,11 @@ namespace sqldbmon
                     global::Module1.report_event_session_end(pid, logout);
                     break;
             }
+        }
+
+        private static bool IsAlive(uint pid)
+        {
+            return Regex.IsMatch(ReadProc((int)pid, "status"), @"^State:\s+[^ZX]", RegexOptions.Multiline);
         }
 
         private static bool HasUnicode(string text)
