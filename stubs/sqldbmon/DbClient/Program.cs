@@ -8,6 +8,11 @@
 //   -- session <session>                 later statements go to this session
 //   -- logout <session>                  the session logs off
 //   -- sleep <milliseconds>              waits before the next line
+//   -- bind <name> <value>               a bind of the next statement
+//   -- elapsed <milliseconds>            the next statement's execution time
+//   -- error <text>                      a runtime error
+//   -- commit | -- rollback              the transaction ends
+//   -- logon <user> [failed]             a logon attempt
 //   -- exit                              the client ends
 //
 //   DbClient [--name NAME] [--server] [file]
@@ -55,6 +60,7 @@ namespace DbClient
 
             var input = arguments.Count > 0 ? new StreamReader(arguments[0]) : Console.In;
             var session = 0;
+            var details = new List<string>();
             string line;
             while ((line = input.ReadLine()) != null)
             {
@@ -64,9 +70,36 @@ namespace DbClient
                 }
                 var fields = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 var time = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                var rest = fields.Length > 2 ? line.Substring(line.IndexOf(fields[2], 3, StringComparison.Ordinal)) : "";
                 if (!line.StartsWith("-- "))
                 {
-                    Send($"start\t{session}", $"data\t{session}\t{line}", $"end\t{session}");
+                    var lines = new List<string> { $"start\t{session}" };
+                    lines.AddRange(details.FindAll(detail => detail.StartsWith("bind")));
+                    lines.Add($"data\t{session}\t{line}");
+                    lines.AddRange(details.FindAll(detail => detail.StartsWith("elapsed")));
+                    lines.Add($"end\t{session}");
+                    Send(lines.ToArray());
+                    details.Clear();
+                }
+                else if (fields[1] == "bind")
+                {
+                    details.Add($"bind\t{session}\t{fields[2]}\t{line.Substring(line.IndexOf(fields[3], line.IndexOf(fields[2], StringComparison.Ordinal) + fields[2].Length, StringComparison.Ordinal))}");
+                }
+                else if (fields[1] == "elapsed")
+                {
+                    details.Add($"elapsed\t{session}\t{fields[2]}");
+                }
+                else if (fields[1] == "error")
+                {
+                    Send($"start\t{session}", $"error\t{session}\t{rest}", $"end\t{session}");
+                }
+                else if (fields[1] == "commit" || fields[1] == "rollback")
+                {
+                    Send($"start\t{session}", $"commit\t{session}\t{fields[1].ToUpperInvariant()}", $"end\t{session}");
+                }
+                else if (fields[1] == "logon")
+                {
+                    Send($"start\t{session}", $"logon\t{session}\t{fields[2]}\t{(fields.Length > 3 && fields[3] == "failed" ? 0 : 1)}", $"end\t{session}");
                 }
                 else if (fields[1] == "login")
                 {

@@ -7,8 +7,11 @@
 // A database client makes itself known with a file named after its pid in the clients folder
 // (SQLDBMON_CLIENTS, default <temp>/sqldbmon-clients) that holds "client <port>" or
 // "server <port>"; monitoring connects to that loopback port and reads one event a line:
-//   start <session> | data <session> <statement> | end <session> | logout <session> <time>
+//   start <session> | end <session>      around one event's lines:
+//     data <session> <statement> | bind <session> <name> <value> | elapsed <session> <ms>
+//     error <session> <text> | commit <session> <COMMIT or ROLLBACK> | logon <session> <user> <ok>
 //   login <session> <sid> <serial> <user> <machine> <application> <program> <os user> <time> <ok>
+//   logout <session> <time>
 // with tab-separated fields and times in Unix seconds.
 using System;
 using System.Collections.Generic;
@@ -293,7 +296,9 @@ namespace sqldbmon
             {
                 m_Connections[pid] = connection;
             }
-            Thread reader = new Thread(() => ReadEvents(pid, connection));
+            // The saved preferences reach the capture when monitoring starts.
+            CaptureOptions options = new CaptureOptions();
+            Thread reader = new Thread(() => ReadEvents(pid, connection, options));
             reader.IsBackground = true;
             reader.Start();
             entry->monitoring = 1;
@@ -339,15 +344,16 @@ namespace sqldbmon
             return pcbs_start_monitoring(&entry, level, 0, error);
         }
 
-        private static void ReadEvents(uint pid, TcpClient connection)
+        private static void ReadEvents(uint pid, TcpClient connection, CaptureOptions options)
         {
             try
             {
                 StreamReader reader = new StreamReader(connection.GetStream(), Encoding.UTF8);
+                List<string[]> events = new List<string[]>();
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    Dispatch(pid, line.Split('\t'));
+                    Dispatch(pid, line.Split('\t'), events, options);
                 }
             }
             catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
@@ -374,22 +380,30 @@ namespace sqldbmon
             }
         }
 
-        private static void Dispatch(uint pid, string[] fields)
+        /// <summary>
+        /// Collects an event's lines from start to end and reports what the preferences keep of
+        /// it; session logins and logouts are reported at once.
+        /// </summary>
+        private static void Dispatch(uint pid, string[] fields, List<string[]> events, CaptureOptions options)
         {
             int session = int.Parse(fields[1]);
             switch (fields[0])
             {
                 case "start":
-                    global::Module1.report_event_start(pid, session);
-                    break;
-                case "data":
-                    foreach (KeyValuePair<string, int> token in Tokens(fields[2]))
-                    {
-                        global::Module1.report_event_data(pid, token.Key, token.Value, HasUnicode(token.Key) ? 1 : 0, session);
-                    }
+                    events.Clear();
                     break;
                 case "end":
-                    global::Module1.report_event_end(pid, session);
+                    List<KeyValuePair<string, int>> tokens = options.Render(events);
+                    if (tokens.Count > 0)
+                    {
+                        global::Module1.report_event_start(pid, session);
+                        foreach (KeyValuePair<string, int> token in tokens)
+                        {
+                            global::Module1.report_event_data(pid, token.Key, token.Value, HasUnicode(token.Key) ? 1 : 0, session);
+                        }
+                        global::Module1.report_event_end(pid, session);
+                        options.Spool(pid, tokens);
+                    }
                     break;
                 case "login":
                     exch_server_login_t* login = (exch_server_login_t*)Marshal.AllocHGlobal(sizeof(exch_server_login_t));
@@ -410,6 +424,9 @@ namespace sqldbmon
                     logout->session_id = session;
                     logout->logout_time = long.Parse(fields[2]);
                     global::Module1.report_event_session_end(pid, logout);
+                    break;
+                default:
+                    events.Add(fields);
                     break;
             }
         }
