@@ -194,7 +194,7 @@ namespace TFSWorkItemLink
                     {
                         lastError += " : ";
                     }
-                    lastError += "Error loading assembly: " + assemblyString + " : " + loadException.Message; ;
+                    lastError += "Error loading assembly: " + string.Format(assemblyString, teamFoundationVersion) + " : " + loadException.Message; ;
                     assemblyInstance = null;
                 }
             }
@@ -225,8 +225,7 @@ namespace TFSWorkItemLink
             if (Environment.Is64BitOperatingSystem)
             {
                 // On a 64-bit OS the Wow6432Node path is read, which is the 32-bit view of HKLM
-                // where these keys are looked up. No error text is appended on this branch when
-                // nothing is found.
+                // where these keys are looked up.
                 teamFoundationInstallPath = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\VisualStudio\13.0\", "InstallDir", null);
                 if (teamFoundationInstallPath != null)
                     teamFoundationVersion = "13.0.0.0";
@@ -273,16 +272,16 @@ namespace TFSWorkItemLink
                     if (teamFoundationInstallPath != null)
                         teamFoundationVersion = "10.0.0.0";
                 }
-                // teamFoundationVersion was defaulted above, so in practice only a null install
-                // path gets this message appended.
-                if (teamFoundationVersion == null || teamFoundationInstallPath == null)
+            }
+            // teamFoundationVersion was defaulted above, so in practice only a null install
+            // path gets this message appended, on either branch.
+            if (teamFoundationVersion == null || teamFoundationInstallPath == null)
+            {
+                if (lastError.Length != 0)
                 {
-                    if (lastError.Length != 0)
-                    {
-                        lastError += " : ";
-                    }
-                    lastError += "Team Explorer or Visual Studio (2011 or 2012) version not found. Check the Visual Studio installation. : ";
+                    lastError += " : ";
                 }
+                lastError += "Team Explorer or Visual Studio (2011 or 2012) version not found. Check the Visual Studio installation. : ";
             }
         }
         // Dependant upon loaded assemblies and TFS, when a specific target method is not found,
@@ -582,7 +581,7 @@ namespace TFSWorkItemLink
 
                         Type externalLinkType = this.teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.ExternalLink");
                         object[] args = { targetResolutionState, changeSet.ArtifactUri.AbsoluteUri };
-                        object externalChangeSetLink = Activator.CreateInstance(externalLinkType, args);
+                        dynamic externalChangeSetLink = Activator.CreateInstance(externalLinkType, args);
                         if (externalChangeSetLink != null)
                         {
                             dynamic fixedInChangesetType = workItemStoreInstance.RegisteredLinkTypes["Fixed in Changeset"];
@@ -628,16 +627,39 @@ namespace TFSWorkItemLink
                 return -1;
             }
         }
+        /// <summary>
+        /// Runs the stored query QueryName of Folder ("Team Queries" when empty) in each project of
+        /// the '|'-separated TeamProject, with @project standing for that project, and returns all
+        /// rows in GetWorkItems' format. A failure returns the error text and sets lastError.
+        /// </summary>
         public string GetWorkItems(string TeamProject, string Folder, string QueryName)
         {
             string returnValue = "";
-            dynamic workItemStoreInstance = null;
+            dynamic workItemStoreInstance = this.workItemStore;
             string[] projects = TeamProject.Split(new Char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (String project in projects)
             {
                 if (workItemStoreInstance != null)
                 {
                     if (Folder.Equals("")) Folder = "Team Queries";
+                    string rows;
+                    try
+                    {
+                        dynamic queryDefinition = workItemStoreInstance.Projects[project].QueryHierarchy[Folder][QueryName];
+                        string queryText = queryDefinition.QueryText;
+                        rows = QueryWorkItems(queryText.Replace("@project", "'" + project.Replace("'", "''") + "'"));
+                    }
+                    catch (Exception ex)
+                    {
+                        returnValue = "Error retrieving work item list";
+                        lastError = returnValue + " : " + ex.Message;
+                        return returnValue;
+                    }
+                    if (rows.Length > 0 && returnValue.Length > 0)
+                    {
+                        returnValue = returnValue + ",";
+                    }
+                    returnValue = returnValue + rows;
                 }
             }
             return returnValue;
@@ -662,6 +684,15 @@ namespace TFSWorkItemLink
             }
 
             sFilter = sFilter + " Order by ID";
+
+            return QueryWorkItems(sFilter);
+        }
+        /// <summary>
+        /// Runs the WIQL on the work item store and returns its rows in GetWorkItems' format.
+        /// </summary>
+        private string QueryWorkItems(string sFilter)
+        {
+            string returnValue = "";
 
             // These lines sit outside the try, so if initialization has not succeeded, the
             // resulting exceptions reach the caller instead of lastError.
@@ -796,7 +827,7 @@ namespace TFSWorkItemLink
                 {
                     lastError += " : ";
                 }
-                lastError += "Failed to intiatialize Team Foundation Server URL in TFSWorkItemLin.dll : " + lastError;
+                lastError += "Failed to intiatialize Team Foundation Server URL in TFSWorkItemLin.dll";
                 return -1;
             }
         }
@@ -804,9 +835,46 @@ namespace TFSWorkItemLink
         {
             return -1;
         }
+        /// <summary>
+        /// Returns 1 when the changeset's link is removed and saved, WorkItemID when there is no
+        /// such link, and -1 when the work item or changeset is missing or any exception is thrown.
+        /// </summary>
         public int UnLinkWorkItemFromChangeset(int WorkItemID, int ChangeSetID)
         {
-            return -1;
+            try
+            {
+                dynamic workItemStoreInstance = this.workItemStore; // WorkItemStore
+                dynamic workItem = workItemStoreInstance.GetWorkItem(WorkItemID);
+                if (workItem == null)
+                {
+                    lastError = "WorkItem " + WorkItemID + " does not exist.";
+                    return -1;
+                }
+                dynamic changeSet = this.versionControlServer.GetChangeset(ChangeSetID, true, true);
+                if (changeSet == null)
+                {
+                    lastError = "ChangeSet " + ChangeSetID + " does not exist.";
+                    return -1;
+                }
+                Type externalLinkType = this.teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.ExternalLink");
+                object[] args = { workItemStoreInstance.RegisteredLinkTypes["Fixed in Changeset"], changeSet.ArtifactUri.AbsoluteUri };
+                dynamic externalChangeSetLink = Activator.CreateInstance(externalLinkType, args);
+                if (!workItem.Links.Contains(externalChangeSetLink))
+                {
+                    lastError = "Changeset " + ChangeSetID + " is not associated with WorkItem " + WorkItemID;
+                    return WorkItemID;
+                }
+                workItem.Links.Remove(externalChangeSetLink);
+                // Link is removed, so update the work item
+                workItem.History = "Automatically disassociated from changeset " + ChangeSetID;
+                workItem.Save();
+                return 1;
+            }
+            catch (Exception ex)
+            {
+                lastError = string.Format("Error unlinking Work Item Id: {0} from Changeset Id: {1} in TFSWorkitemLink.dll : " + ex.Message, WorkItemID, ChangeSetID);
+                return -1;
+            }
         }
         #endregion
     }
