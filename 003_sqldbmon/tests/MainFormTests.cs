@@ -16,9 +16,6 @@ namespace sqldbmon.Tests
     {
         private static ListView Processes(MainForm form) => Get<ListView>(form, "lvwProcesses");
 
-        private static ListViewItem Row(MainForm form, int pid) =>
-            Processes(form).Items.Cast<ListViewItem>().FirstOrDefault(item => item.SubItems[3].Text == pid.ToString());
-
         [Fact]
         public void ShowAllListsThisMachinesProcesses()
         {
@@ -73,6 +70,11 @@ namespace sqldbmon.Tests
             Click(form, "mniToggleStayOnTop");
             Assert.True(form.TopMost);
             Assert.True(Get<ToolStripMenuItem>(form, "mniToggleStayOnTop").Checked);
+
+            string about = null;
+            OnDialog(dialog => dialog.GetType().Name.Contains("MessageBox"), dialog => { about = dialog.Text; dialog.DialogResult = DialogResult.OK; });
+            Click(form, "aboutToolStripMenuItem");
+            Assert.Equal("About", about);
         }
 
         [Fact]

@@ -81,6 +81,20 @@ namespace sqldbmon.Tests
             return form;
         }
 
+        public static ListViewItem Row(MainForm form, int pid) =>
+            Get<ListView>(form, "lvwProcesses").Items.Cast<ListViewItem>().FirstOrDefault(item => item.SubItems[3].Text == pid.ToString());
+
+        /// <summary>
+        /// Selects the client's row in a fresh list and starts monitoring it from the toolbar.
+        /// </summary>
+        public static void StartMonitoring(MainForm form, Process client)
+        {
+            Call(form, "PopulateListView");
+            Row(form, client.Id).Selected = true;
+            Pump();
+            Click(form, "btnStartMonitoring");
+        }
+
         public static T Get<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(target);

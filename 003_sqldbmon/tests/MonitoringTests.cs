@@ -17,18 +17,7 @@ namespace sqldbmon.Tests
     {
         private const string Statements = "SELECT ename FROM emp WHERE job = 'CLERK'\nUPDATE emp SET sal = 100\n";
 
-        private static ListViewItem Row(MainForm form, int pid) =>
-            Get<ListView>(form, "lvwProcesses").Items.Cast<ListViewItem>().FirstOrDefault(item => item.SubItems[3].Text == pid.ToString());
-
         private static SqlMonDisplayControl Display(MainForm form) => Get<SqlMonDisplayControl>(form, "m_DisplayControl");
-
-        private static void StartMonitoring(MainForm form, Process client)
-        {
-            Call(form, "PopulateListView");
-            Row(form, client.Id).Selected = true;
-            Pump();
-            Click(form, "btnStartMonitoring");
-        }
 
         private static RichTextBox Text(ISqlMonOutput output) => Get<RichTextBox>(output, "txtSQL");
 

@@ -21,14 +21,6 @@ namespace sqldbmon.Tests
             Click(form, "btnEditPreferences");
         }
 
-        private static void StartMonitoring(MainForm form, Process client)
-        {
-            Call(form, "PopulateListView");
-            Get<ListView>(form, "lvwProcesses").Items.Cast<ListViewItem>().Single(item => item.SubItems[3].Text == client.Id.ToString()).Selected = true;
-            Pump();
-            Click(form, "btnStartMonitoring");
-        }
-
         [Fact]
         public void PreferencesAreKeptOnOkOnly()
         {
