@@ -671,8 +671,6 @@ namespace TFSWorkItemLink
         /// </summary>
         public string GetWorkItems(string Filter)
         {
-            string returnValue = "";
-
             string sFilter = "Select ID, Title, System.TeamProject, System.AssignedTo, System.WorkItemType from WorkItem where not (State = 'Closed')";
             if (!String.IsNullOrWhiteSpace(Filter))
             {

@@ -144,7 +144,7 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
             foreach (WorkItemCheckinInfo info in (workItemChanges ?? new WorkItemCheckinInfo[0]).Where(info => info != null))
             {
                 changesetElement.Add(new XElement("workitem", new XAttribute("id", info.WorkItem.Id), new XAttribute("action", info.CheckinAction)));
-                info.WorkItem.Links.Add(new ExternalLink(new WorkItemStore(null).RegisteredLinkTypes[ArtifactLinkIds.Changeset], new Changeset(id).ArtifactUri.AbsoluteUri));
+                info.WorkItem.Links.Add(new ExternalLink(new RegisteredLinkType(ArtifactLinkIds.Changeset), new Changeset(id).ArtifactUri.AbsoluteUri));
                 info.WorkItem.History = "Associated with changeset " + id;
                 info.WorkItem.Save();
             }

@@ -176,22 +176,32 @@ namespace sqldbmon
             return length > 0 ? Encoding.UTF8.GetString(buffer, 0, length) : string.Empty;
         }
 
-        private static string UserName(string status)
+        /// <summary>
+        /// User names by uid, read from /etc/passwd once a scan.
+        /// </summary>
+        private static Dictionary<string, string> UserNames()
+        {
+            Dictionary<string, string> names = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines("/etc/passwd"))
+            {
+                string[] fields = line.Split(':');
+                if (fields.Length > 2 && !names.ContainsKey(fields[2]))
+                {
+                    names[fields[2]] = fields[0];
+                }
+            }
+            return names;
+        }
+
+        private static string UserName(string status, Dictionary<string, string> names)
         {
             Match uid = Regex.Match(status, @"^Uid:\s+(\d+)", RegexOptions.Multiline);
             if (!uid.Success)
             {
                 return string.Empty;
             }
-            foreach (string line in File.ReadAllLines("/etc/passwd"))
-            {
-                string[] fields = line.Split(':');
-                if (fields.Length > 2 && fields[2] == uid.Groups[1].Value)
-                {
-                    return fields[0];
-                }
-            }
-            return uid.Groups[1].Value;
+            string name;
+            return names.TryGetValue(uid.Groups[1].Value, out name) ? name : uid.Groups[1].Value;
         }
 
         private static bool Is64Bit(string exePath)
@@ -227,6 +237,7 @@ namespace sqldbmon
                 }
             }
             pids.Sort();
+            Dictionary<string, string> names = UserNames();
             foreach (int pid in pids)
             {
                 string[] registration = Registration((uint)pid);
@@ -258,7 +269,7 @@ namespace sqldbmon
                 }
                 entry->monitoring = smipc_exists((uint)pid);
                 Copy(ReadProc(pid, "comm").Trim(), entry->binary, 64);
-                Copy(UserName(status), entry->owner, 64);
+                Copy(UserName(status, names), entry->owner, 64);
                 Copy(path, entry->path, 260);
                 // The command-line arguments only, without the program itself.
                 string[] arguments = ReadProc(pid, "cmdline").TrimEnd('\0').Split('\0');
