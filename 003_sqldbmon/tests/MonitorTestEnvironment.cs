@@ -41,6 +41,19 @@ namespace sqldbmon.Tests
         }
 
         /// <summary>
+        /// Starts a client for each name, the nth sending "SELECT n FROM dual", and monitors them all.
+        /// </summary>
+        public Process[] MonitorClients(MainForm form, params string[] names)
+        {
+            Process[] clients = names.Select((name, index) => StartClient(name, $"SELECT {index + 1} FROM dual\n")).ToArray();
+            foreach (Process client in clients)
+            {
+                StartMonitoring(form, client);
+            }
+            return clients;
+        }
+
+        /// <summary>
         /// Acts on the next dialog of this kind once it is shown, for the modal dialogs the
         /// commands open.
         /// </summary>

@@ -132,10 +132,8 @@ namespace sqldbmon.Tests
         public void RemoveInactiveTabsKeepsTheLiveOnes()
         {
             MainForm form = OpenMainForm();
-            Process ending = StartClient("ending", "SELECT 1 FROM dual\n");
-            Process live = StartClient("live", "SELECT 2 FROM dual\n");
-            StartMonitoring(form, ending);
-            StartMonitoring(form, live);
+            Process[] clients = MonitorClients(form, "ending", "live");
+            Process ending = clients[0], live = clients[1];
             TabControl tabs = Get<TabControl>(Display(form), "tbcHost");
             Assert.Equal(2, tabs.TabCount);
 
@@ -236,10 +234,8 @@ namespace sqldbmon.Tests
         public void ClosingTheWindowDeinstrumentsEveryClient()
         {
             MainForm form = OpenMainForm();
-            Process first = StartClient("first", "SELECT 1 FROM dual\n");
-            Process second = StartClient("second", "SELECT 2 FROM dual\n");
-            StartMonitoring(form, first);
-            StartMonitoring(form, second);
+            Process[] clients = MonitorClients(form, "first", "second");
+            Process first = clients[0], second = clients[1];
             Assert.Equal(1, global::Module1.smipc_exists((uint)second.Id));
             form.Close();
             Pump();

@@ -84,10 +84,8 @@ namespace sqldbmon.Tests
         public void SupportBundleCollectsEachStep()
         {
             MainForm form = OpenMainForm();
-            Process first = StartClient("first", "SELECT 1 FROM dual\n");
-            Process second = StartClient("second", "SELECT 2 FROM dual\n");
-            StartMonitoring(form, first);
-            StartMonitoring(form, second);
+            Process[] clients = MonitorClients(form, "first", "second");
+            Process first = clients[0], second = clients[1];
             Assert.True(Pump(() => Get<SqlMonDisplayControl>(form, "m_DisplayControl").GetOutputText(second.Id).Contains("SELECT 2")));
             string older = Path.Combine(AppData, "support_bundle_20200101_000000_1.0.0.0.zip");
             File.WriteAllText(older, "old");
