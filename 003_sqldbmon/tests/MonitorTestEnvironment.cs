@@ -55,9 +55,9 @@ namespace sqldbmon.Tests
 
         /// <summary>
         /// Acts on the next dialog of this kind once it is shown, for the modal dialogs the
-        /// commands open.
+        /// commands open; disposing the timer returned stops the wait.
         /// </summary>
-        public static void OnDialog(Func<Form, bool> isDialog, Action<Form> act)
+        public static System.Windows.Forms.Timer OnDialog(Func<Form, bool> isDialog, Action<Form> act)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
@@ -71,6 +71,7 @@ namespace sqldbmon.Tests
                 }
             };
             timer.Start();
+            return timer;
         }
 
         public static void AnswerMessageBox(DialogResult answer)

@@ -90,6 +90,15 @@ namespace sqldbmon.Tests
             string older = Path.Combine(AppData, "support_bundle_20200101_000000_1.0.0.0.zip");
             File.WriteAllText(older, "old");
             UIPersistence.SaveSettings(new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("Top", 1) });
+            // The desktop's opener (xdg-open) hands folders and zips to an application that notes what it opened.
+            string opened = Path.Combine(Folder, "opened.txt"), opener = Path.Combine(Folder, "opener.sh");
+            File.WriteAllText(opener, $"#!/bin/sh\necho \"$1\" >> {opened}\n");
+            Process.Start("chmod", $"+x {opener}").WaitForExit();
+            Directory.CreateDirectory(Path.Combine(Folder, "data", "applications"));
+            File.WriteAllText(Path.Combine(Folder, "data", "applications", "opener.desktop"), $"[Desktop Entry]\nType=Application\nName=Opener\nExec={opener} %f\n");
+            Directory.CreateDirectory(Path.Combine(Folder, "config"));
+            File.WriteAllText(Path.Combine(Folder, "config", "mimeapps.list"), "[Default Applications]\ninode/directory=opener.desktop\napplication/zip=opener.desktop\n");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
 
             var lit = new List<string>();
             string[] entries = null;
@@ -107,6 +116,15 @@ namespace sqldbmon.Tests
                 {
                     entries = archive.Entries.Select(entry => entry.Name).ToArray();
                 }
+                foreach (string button in new[] { "btnViewContents", "btnOpenFolder" })
+                {
+                    // A refusal shows a message box: close it so the check below fails rather than waits.
+                    using (OnDialog(box => box.GetType().Name.Contains("MessageBox"), box => box.Close()))
+                    {
+                        Get<Button>(dialog, button).PerformClick();
+                    }
+                }
+                Assert.True(Pump(() => File.Exists(opened) && File.ReadAllLines(opened).Contains(zip) && File.ReadAllLines(opened).Contains(AppData)));
                 AnswerMessageBox(DialogResult.Yes);
                 Get<Button>(dialog, "btnDeleteOld").PerformClick();
                 Assert.True(File.Exists(zip));

@@ -259,11 +259,22 @@ namespace sqldbmon
                 // shell opens it with its associated program.
                 process.StartInfo.FileName = m_TargetDir;
                 process.StartInfo.UseShellExecute = true;
+                UseDesktopOpener(process.StartInfo);
                 process.Start();
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.Message, "Error viewing folder", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+        }
+        //........................................................................... 
+        // Mono's shell execute opens no document or folder: there the desktop's opener does.
+        private static void UseDesktopOpener(System.Diagnostics.ProcessStartInfo startInfo)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                startInfo.Arguments = "\"" + startInfo.FileName + "\"";
+                startInfo.FileName = "xdg-open";
             }
         }
         //........................................................................... 
@@ -276,6 +287,7 @@ namespace sqldbmon
                 // successful one.
                 process.StartInfo.FileName = m_ZipFileName;
                 process.StartInfo.UseShellExecute = true;
+                UseDesktopOpener(process.StartInfo);
                 process.Start();
             }
             catch (Exception e)
