@@ -59,7 +59,19 @@ namespace CallingProduct
                         string.Equals(certificate?.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase)
                 };
                 using var client = new HttpClient(handler);
-                using var response = client.GetAsync($"https://localhost:{runtimeConfig["webServerPort"]}{args[0]}").Result;
+                HttpResponseMessage response = null;
+                // The engine writes the file as it starts, so its web server may not listen yet.
+                while (response == null)
+                {
+                    try
+                    {
+                        response = client.GetAsync($"https://localhost:{runtimeConfig["webServerPort"]}{args[0]}").Result;
+                    }
+                    catch (AggregateException e) when (e.InnerException is HttpRequestException && !engine.HasExited && waited.Elapsed < TimeSpan.FromMinutes(2))
+                    {
+                        Thread.Sleep(200);
+                    }
+                }
                 Console.WriteLine($"status: {(int)response.StatusCode}");
                 Console.WriteLine(response.Content.ReadAsStringAsync().Result);
                 exitCode = response.IsSuccessStatusCode ? 0 : 2;
