@@ -98,18 +98,18 @@ namespace CertifiedVersionEngine
                 services.AddSingleton<IWindowsRegistryClient, WindowsRegistryClient>();
                 services.AddSingleton<ICredentialsHandler, WindowsCredentialsHandler>();
                 services.AddSingleton<IFileSystemClient, FileSystemClient>();
-        }
-        else
-        {
-            var stubs = configuration.GetSection("Stubs");
-            services.AddSingleton<IOsInfo, WindowsOsInfo>();
-            services.AddSingleton<IWindowsRegistryClient>(new FileRegistryClient(stubs["RegistryFile"]));
-            services.AddSingleton<ICredentialsHandler>(new FileCredentialsHandler(stubs["CredentialsFile"]));
-            services.AddSingleton<IFileSystemClient>(provider =>
-                new OsslsigncodeFileSystemClient(new FileSystemClient(provider.GetRequiredService<IProcessClient>()), stubs["TrustedRootsFile"]));
-        }
-        services.AddHostedService<Watchdog>();
-        services.AddControllers().AddNewtonsoftJson();
+            }
+            else
+            {
+                var stubs = configuration.GetSection("Stubs");
+                services.AddSingleton<IOsInfo, WindowsOsInfo>();
+                services.AddSingleton<IWindowsRegistryClient>(new FileRegistryClient(stubs["RegistryFile"]));
+                services.AddSingleton<ICredentialsHandler>(new FileCredentialsHandler(stubs["CredentialsFile"]));
+                services.AddSingleton<IFileSystemClient>(provider =>
+                    new OsslsigncodeFileSystemClient(new FileSystemClient(provider.GetRequiredService<IProcessClient>()), stubs["TrustedRootsFile"]));
+            }
+            services.AddHostedService<Watchdog>();
+            services.AddControllers().AddNewtonsoftJson();
         }
 
         private static int GetFreeLoopbackPort()
