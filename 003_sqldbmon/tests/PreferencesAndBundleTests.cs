@@ -21,6 +21,24 @@ namespace sqldbmon.Tests
             Click(form, "btnEditPreferences");
         }
 
+        /// <summary>
+        /// Registers, through the desktop's opener (xdg-open), an application that notes each folder
+        /// and zip it is handed in the file returned.
+        /// </summary>
+        private string RegisterOpener()
+        {
+            string opened = Path.Combine(Folder, "opened.txt"), opener = Path.Combine(Folder, "opener.sh");
+            File.WriteAllText(opener, $"#!/bin/sh\necho \"$1\" >> {opened}\n");
+            Process.Start("chmod", $"+x {opener}").WaitForExit();
+            string applications = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "applications");
+            Directory.CreateDirectory(applications);
+            File.WriteAllText(Path.Combine(applications, "opener.desktop"), $"[Desktop Entry]\nType=Application\nName=Opener\nExec={opener} %f\n");
+            Directory.CreateDirectory(Path.Combine(Folder, "config"));
+            File.WriteAllText(Path.Combine(Folder, "config", "mimeapps.list"), "[Default Applications]\ninode/directory=opener.desktop\napplication/zip=opener.desktop\n");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
+            return opened;
+        }
+
         [Fact]
         public void PreferencesAreKeptOnOkOnly()
         {
@@ -47,6 +65,21 @@ namespace sqldbmon.Tests
                 dialog.DialogResult = DialogResult.Cancel;
             });
             Click(form, "optionsToolStripMenuItem");
+        }
+
+        [Fact]
+        public void LogFolderLinkOpensTheFolder()
+        {
+            MainForm form = OpenMainForm();
+            string opened = RegisterOpener();
+            Preferences(form, dialog =>
+            {
+                LinkLabel link = Get<LinkLabel>(dialog, "lblLocalAppData");
+                Call(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+                dialog.DialogResult = DialogResult.Cancel;
+            });
+            Assert.True(Pump(() => File.Exists(opened) && File.ReadAllLines(opened).Contains(AppData)));
+            Assert.True(form.Visible);
         }
 
         [Fact]
@@ -83,6 +116,8 @@ namespace sqldbmon.Tests
         [Fact]
         public void SupportBundleCollectsEachStep()
         {
+            // A capital letter in the folder's path: the file system tells names apart by case.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "Data"));
             MainForm form = OpenMainForm();
             Process[] clients = MonitorClients(form, "first", "second");
             Process first = clients[0], second = clients[1];
@@ -90,15 +125,7 @@ namespace sqldbmon.Tests
             string older = Path.Combine(AppData, "support_bundle_20200101_000000_1.0.0.0.zip");
             File.WriteAllText(older, "old");
             UIPersistence.SaveSettings(new List<KeyValuePair<string, object>> { new KeyValuePair<string, object>("Top", 1) });
-            // The desktop's opener (xdg-open) hands folders and zips to an application that notes what it opened.
-            string opened = Path.Combine(Folder, "opened.txt"), opener = Path.Combine(Folder, "opener.sh");
-            File.WriteAllText(opener, $"#!/bin/sh\necho \"$1\" >> {opened}\n");
-            Process.Start("chmod", $"+x {opener}").WaitForExit();
-            Directory.CreateDirectory(Path.Combine(Folder, "data", "applications"));
-            File.WriteAllText(Path.Combine(Folder, "data", "applications", "opener.desktop"), $"[Desktop Entry]\nType=Application\nName=Opener\nExec={opener} %f\n");
-            Directory.CreateDirectory(Path.Combine(Folder, "config"));
-            File.WriteAllText(Path.Combine(Folder, "config", "mimeapps.list"), "[Default Applications]\ninode/directory=opener.desktop\napplication/zip=opener.desktop\n");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
+            string opened = RegisterOpener();
 
             var lit = new List<string>();
             string[] entries = null;

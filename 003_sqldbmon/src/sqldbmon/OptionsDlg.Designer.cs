@@ -552,6 +552,7 @@ namespace sqldbmon
 				Process folderOpener=new Process();
 				folderOpener.StartInfo.FileName = strLogFolder;
 				folderOpener.StartInfo.UseShellExecute = true;
+				SupportBundleDlg.UseDesktopOpener(folderOpener.StartInfo);
 				folderOpener.Start();
 			}
 		}

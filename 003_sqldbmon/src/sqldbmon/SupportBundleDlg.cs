@@ -269,7 +269,7 @@ namespace sqldbmon
         }
         //........................................................................... 
         // Mono's shell execute opens no document or folder: there the desktop's opener does.
-        private static void UseDesktopOpener(System.Diagnostics.ProcessStartInfo startInfo)
+        internal static void UseDesktopOpener(System.Diagnostics.ProcessStartInfo startInfo)
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {
@@ -368,7 +368,7 @@ namespace sqldbmon
 
                     if (IsSupportBundle(path) && path != curbundle)
                     {
-                        System.IO.File.Delete(path);
+                        System.IO.File.Delete(filelist[i]);
                     }
                 }
             }
@@ -390,7 +390,7 @@ namespace sqldbmon
                         || (System.IO.Path.GetExtension(path) == ".sql" && path.Contains("output")))
                     {
                         // Delete for sure
-                        System.IO.File.Delete(path);
+                        System.IO.File.Delete(filelist[i]);
                     }
                 }
             }
