@@ -29,7 +29,7 @@ namespace sqldbmon.Tests
         {
             MainForm form = OpenMainForm();
             Process first = StartClient("sqlplus", Statements);
-            Process second = StartClient("toad", "DELETE FROM dept\n");
+            Process second = StartClient("isql", "DELETE FROM dept\n");
             Call(form, "PopulateListView");
             Assert.Equal(2, Get<ListView>(form, "lvwProcesses").Items.Count);
             Assert.Equal("sqlplus", Row(form, first.Id).Text);
@@ -126,6 +126,23 @@ namespace sqldbmon.Tests
             Click(form, "mniClearOutput");
             Assert.Equal(string.Empty, text.Text);
             Assert.False(Get<ToolStripItem>(form, "btnClearOutput").Enabled);
+        }
+
+        [Fact]
+        public void EmptiedIncrementalSearchFindsAgain()
+        {
+            MainForm form = OpenMainForm();
+            Process client = StartClient("sqlplus", Statements);
+            StartMonitoring(form, client);
+            Assert.True(Pump(() => Display(form).GetOutputText(client.Id).Contains("sal = 100")));
+            FlatOutputControl output = (FlatOutputControl)Display(form).GetActivePageTag().GetUserControl();
+            Click(form, "btnSearchWithinOutput");
+            TextBox find = Get<TextBox>(output, "txtFind");
+            Assert.True(Get<CheckBox>(output, "chkIncremental").Checked);
+            find.Text = "sal";
+            find.Text = string.Empty;
+            find.Text = "sal =";
+            Assert.Equal(Text(output).Text.IndexOf("sal ="), Text(output).SelectionStart);
         }
 
         [Fact]

@@ -450,6 +450,9 @@ namespace sqldbmon {
         private void PerformSearch([MarshalAs(UnmanagedType.U1)] bool initiatedByIncremental) {
             RichTextBoxFinds options = RichTextBoxFinds.None;
             this.txtFind.BackColor = SystemColors.Window;
+            if (this.txtFind.Text.Length == 0) {
+                return;
+            }
             if (this.chkMatchWholeWord.Checked) {
                 options = RichTextBoxFinds.WholeWord;
             }
