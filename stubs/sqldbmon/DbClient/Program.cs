@@ -149,6 +149,8 @@ namespace DbClient
                 {
                     connection = listener.AcceptTcpClient();
                     monitor = new StreamWriter(connection.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
+                    // Checked above first: a connection the monitor has already closed is dropped.
+                    continue;
                 }
                 try
                 {
