@@ -14,6 +14,11 @@ internal static class Program
         Console.WriteLine("URLInitialized: " + link.URLInitialized());
         Console.WriteLine("ConnectionURI: " + link.ConnectionURI());
         Console.WriteLine("LastError: " + link.LastError());
+        if (!link.URLInitialized())
+        {
+            // A caller stops here: the other methods need the connection.
+            Environment.Exit(1);
+        }
         Console.WriteLine("WorkItemFields: " + string.Join(", ", link.WorkItemFields()));
         Console.WriteLine("GetWorkItems(project, mine): " + link.GetWorkItems(project, false));
         Console.WriteLine("GetWorkItems(project, all users): " + link.GetWorkItems(project, true));

@@ -811,6 +811,7 @@ namespace TFSWorkItemLink
             catch (Exception ex)
             {
                 lastError = ex.Message;
+                success = false;
             }
 
             if (success)
