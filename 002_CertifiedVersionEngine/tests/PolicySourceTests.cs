@@ -84,6 +84,8 @@ namespace CertifiedVersionEngine.Tests
 
             var invalid = Named("Invalid");
             invalid["productId"] = "NOT-A-GUID";
+            var malformedProcedures = Named("MalformedProcedures");
+            malformedProcedures["operatingSystemPolicy"][0]["Rules"][0]["Actions"]["OnSuccess"]["Context"]["policyFailProcedures"] = "{ \"procedures\": [";
 
             foreach (var rejected in new[]
                      {
@@ -91,7 +93,8 @@ namespace CertifiedVersionEngine.Tests
                          _environment.MakeCab(Named("OtherOrganisation"), "other.cab", "Other Org Ltd."),
                          tampered,
                          _environment.MakeCab("{ \"productId\": ", "malformed.cab"),
-                         _environment.MakeCab(invalid, "invalid.cab")
+                         _environment.MakeCab(invalid, "invalid.cab"),
+                         _environment.MakeCab(malformedProcedures, "malformed-procedures.cab")
                      })
             {
                 Serve(rejected);

@@ -26,9 +26,12 @@ namespace CertifiedVersionEngine.DataModel.Validators
                 {
                     try
                     {
-                        // Enum.Parse is case-sensitive and also takes numeric strings, so "0"
-                        // passes as a name.
-                        Enum.Parse(WorkflowNameValidatorType(), workflow.WorkflowName);
+                        // Only a declared name passes, matched case-sensitively: numeric strings
+                        // and comma-joined names, which Enum.Parse takes, are refused.
+                        if (!Enum.IsDefined(WorkflowNameValidatorType(), workflow.WorkflowName))
+                        {
+                            throw new ArgumentException(workflow.WorkflowName);
+                        }
                     }
                     catch
                     {
@@ -121,8 +124,15 @@ namespace CertifiedVersionEngine.DataModel.Validators
                     return new ValidationResult(ErrorMessage ?? $"'{PolicyFailAction.GetActionName()}' action does not have required context '{PolicyFailAction.GetContextName()}'");
                 }
 
-                // Other JSON errors are not caught here and go to the caller.
-                var policyProcedures = JsonConvert.DeserializeObject<PolicyProcedures>(policyProceduresString);
+                PolicyProcedures policyProcedures;
+                try
+                {
+                    policyProcedures = JsonConvert.DeserializeObject<PolicyProcedures>(policyProceduresString);
+                }
+                catch (JsonException exception)
+                {
+                    return new ValidationResult(ErrorMessage ?? $"'{PolicyFailAction.GetActionName()}' action context '{PolicyFailAction.GetContextName()}' is not valid: {exception.Message}");
+                }
                 var context = new ValidationContext(policyProcedures);
                 var results = new List<ValidationResult>();
                 // True checks every property, including the nested procedure list.
