@@ -33,6 +33,9 @@ namespace CertifiedVersionEngine.Tests
             var byHost = (WebProxy)Proxy(new ProxyConfig { Protocol = "http", Host = "proxy.test", Port = 8080 });
             Assert.Equal(new Uri("http://proxy.test:8080"), byHost.Address);
             Assert.Equal("hostuser", ((NetworkCredential)byHost.Credentials).UserName);
+            var emptyUrl = (WebProxy)Proxy(new ProxyConfig { Url = "", Protocol = "http", Host = "proxy.test", Port = 8080 });
+            Assert.Equal(new Uri("http://proxy.test:8080"), emptyUrl.Address);
+            Assert.Equal("hostuser", ((NetworkCredential)emptyUrl.Credentials).UserName);
 
             Assert.Null(Proxy(null));
             Assert.Null(Proxy(new ProxyConfig()));

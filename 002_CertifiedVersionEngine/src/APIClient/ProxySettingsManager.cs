@@ -31,19 +31,18 @@ namespace CertifiedVersionEngine.APIClient
                 return null;
             }
 
-            // The credential store lookup key is the Url when set, otherwise just the host,
-            // without the port.
-            var target = _proxyConfig.Url ?? _proxyConfig.Host;
+            // The credential store lookup key is the Url when set (not empty), otherwise just the
+            // host, without the port.
+            var target = string.IsNullOrEmpty(_proxyConfig.Url) ? _proxyConfig.Host : _proxyConfig.Url;
             var credentials = _credentialsHandler.GetCredentials(target);
             if (credentials is null)
             {
-                // This logs the Url, which is empty when Host is the configured target.
-                Log.Debug($"Unable to get credentials '{_proxyConfig.Url}' for proxy authentication");
+                Log.Debug($"Unable to get credentials '{target}' for proxy authentication");
                 return null;
             }
 
             WebProxy proxy = null;
-            if (_proxyConfig.Url != null)
+            if (!string.IsNullOrEmpty(_proxyConfig.Url))
             {
                 proxy = new WebProxy(_proxyConfig.Url);
             }
