@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 
 namespace CertifiedVersionEngine.FileSystem
@@ -53,9 +54,12 @@ namespace CertifiedVersionEngine.FileSystem
                     result.CertificateChain.Add(chainElement.Certificate.Subject);
                 }
 
-                // Element 0 is the leaf (signing) certificate; both a trusted chain and the vendor
-                // organisation in its subject are required for Verified.
-                if (isTrusted && result.CertificateChain.Count > 0 && result.CertificateChain[0].Contains("O=Example Vendor Ltd."))
+                // The file's content must match the hash its signature holds.
+                var hashMatches = FileHashMatchesSignature(filePath);
+
+                // Element 0 is the leaf (signing) certificate; matching content, a trusted chain
+                // and the vendor organisation in its subject are required for Verified.
+                if (hashMatches && isTrusted && result.CertificateChain.Count > 0 && result.CertificateChain[0].Contains("O=Example Vendor Ltd."))
                 {
                     result.SignatureVerificationStatus = SignatureVerificationStatus.Verified;
                 }
@@ -63,9 +67,13 @@ namespace CertifiedVersionEngine.FileSystem
                 {
                     result.SignatureVerificationStatus = SignatureVerificationStatus.Untrusted;
                     var statusList = chain.ChainStatus.ToList();
-                    // An empty status list means the chain itself built fine, so the organisation
-                    // check is what failed.
-                    if (statusList.Count > 0)
+                    // Altered content is reported first; otherwise an empty status list means the
+                    // chain itself built fine, so the organisation check is what failed.
+                    if (!hashMatches)
+                    {
+                        result.Message = "File content does not match its signature.";
+                    }
+                    else if (statusList.Count > 0)
                     {
                         result.Message = string.Join(';', statusList.Select(ce => ce.StatusInformation).ToArray());
                     }
@@ -85,6 +93,66 @@ namespace CertifiedVersionEngine.FileSystem
 
             return result;
         }
+
+        /// <summary>
+        /// WinVerifyTrust with WTD_HASH_ONLY_FLAG checks only the file's hash against its
+        /// Authenticode signature; the chain is left to X509Chain and its policy.
+        /// </summary>
+        private static bool FileHashMatchesSignature(string filePath)
+        {
+            var filePathPointer = Marshal.StringToHGlobalUni(filePath);
+            var fileInfo = new WinTrustFileInfo { cbStruct = Marshal.SizeOf<WinTrustFileInfo>(), pcwszFilePath = filePathPointer };
+            var fileInfoPointer = Marshal.AllocHGlobal(fileInfo.cbStruct);
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, fileInfoPointer, false);
+                var trustData = new WinTrustData
+                {
+                    cbStruct = Marshal.SizeOf<WinTrustData>(),
+                    dwUIChoice = 2, // WTD_UI_NONE
+                    dwUnionChoice = 1, // WTD_CHOICE_FILE
+                    pFile = fileInfoPointer,
+                    dwProvFlags = 0x200 // WTD_HASH_ONLY_FLAG
+                };
+                var genericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+                return WinVerifyTrust(IntPtr.Zero, ref genericVerifyV2, ref trustData) == 0;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(fileInfoPointer);
+                Marshal.FreeHGlobal(filePathPointer);
+            }
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustFileInfo
+        {
+            public int cbStruct;
+            public IntPtr pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public int cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public int dwUIChoice;
+            public int fdwRevocationChecks;
+            public int dwUnionChoice;
+            public IntPtr pFile;
+            public int dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public int dwProvFlags;
+            public int dwUIContext;
+            public IntPtr pSignatureSettings;
+        }
+
+        [DllImport("wintrust.dll")]
+        private static extern int WinVerifyTrust(IntPtr hwnd, ref Guid pgActionID, ref WinTrustData pWVTData);
 
         private static void LogSignatureVerificationResult(string filePath, SignatureVerificationResult result)
         {
