@@ -30,16 +30,19 @@ namespace CertifiedVersionEngine.APIClient
         /// </summary>
         internal async Task<HttpResponseMessage> SendAndReceiveAsync(HttpRequestMessage request)
         {
+            HttpResponseMessage response = null;
             try
             {
                 // Only headers are buffered here, so the body can be streamed to disk.
-                var response = await HttpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+                response = await HttpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
                 response.EnsureSuccessStatusCode();
                 _serviceStatusReporter.ServiceOk();
                 return response;
             }
             catch (Exception e) when (e is HttpRequestException || e is InvalidOperationException || e is NotSupportedException)
             {
+                // A failed status's response is not handed on, so it is disposed here.
+                response?.Dispose();
                 Log.Debug(e.Message);
                 _serviceStatusReporter.ServiceError();
                 throw;

@@ -44,6 +44,7 @@ namespace CertifiedVersionEngine.Mutex
             var mutex = new System.Threading.Mutex(false, mutexId);
             if (!mutex.WaitOne(100))
             {
+                mutex.Dispose();
                 return null;
             }
 

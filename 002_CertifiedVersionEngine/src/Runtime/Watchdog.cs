@@ -71,9 +71,15 @@ namespace CertifiedVersionEngine.Runtime
                         break;
                     }
 
-                    // Cancellation during the delay throws and skips cleanup below, leaving the
-                    // config file in place.
-                    await Task.Delay(TimeSpan.FromSeconds(3.0), stoppingToken);
+                    // Cancellation during the delay (the host stopping) ends the loop, so the
+                    // cleanup below still runs.
+                    try
+                    {
+                        await Task.Delay(TimeSpan.FromSeconds(3.0), stoppingToken);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
                 }
 
                 Log.Debug($"CertifiedVersionEngine.exe will shut down.");
