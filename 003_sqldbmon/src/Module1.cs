@@ -240,16 +240,14 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The UTC offset is taken for 1970-01-01, not for the timestamp's own date. So daylight saving
-	/// in effect on the given date is not applied. Example: with an offset of +1h at the epoch,
-	/// timestamp 3600 gives 1970-01-01 02:00.
+	/// The UTC offset is the one in force at the timestamp's own date, so daylight saving on that
+	/// date is applied. Example: in a zone one hour ahead of UTC, timestamp 3600 gives
+	/// 1970-01-01 02:00.
 	/// </summary>
 	internal static DateTime UnixTimeToLocalDateTime(int timestamp)
 	{
 		DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-		// GetUtcOffset is asked about the epoch date itself.
-		TimeSpan utcOffset = TimeZone.CurrentTimeZone.GetUtcOffset(dateTime);
-		return dateTime.Add(utcOffset).AddSeconds((double)timestamp);
+		return TimeZoneInfo.ConvertTimeFromUtc(dateTime.AddSeconds((double)timestamp), TimeZoneInfo.Local);
 	}
 
 	/// <summary>
@@ -329,10 +327,9 @@ internal partial class Module1
 		// Both '.' and ',' become the culture's decimal separator, so "1.5" and "1,5" both read as
 		// 1.5. A string holding both, such as "1,234.5", ends up with two decimal separators,
 		// fails to parse and yields 0.
-		string normalized = s.Replace(".", numberFormat.NumberDecimalSeparator).Replace(",", numberFormat.NumberDecimalSeparator);
+		string normalized = (s ?? string.Empty).Replace(".", numberFormat.NumberDecimalSeparator).Replace(",", numberFormat.NumberDecimalSeparator);
 		double num;
-		// Uses the current culture. Null input never gets here, because Replace above is called on
-		// s first.
+		// Uses the current culture. Null input reads as empty text, which fails and writes 0.
 		if (double.TryParse(normalized, out num))
 		{
 			*value = num;

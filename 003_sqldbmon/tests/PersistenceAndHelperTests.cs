@@ -42,8 +42,28 @@ namespace sqldbmon.Tests
             double number;
             global::Module1.ParseDouble("1,5", &number);
             Assert.Equal(1.5, number);
+            global::Module1.ParseDouble(null, &number);
+            Assert.Equal(0.0, number);
             global::Module1.ParseDouble("1,234.5", &number);
             Assert.Equal(0.0, number);
+        }
+
+        [Fact]
+        public void UnixTimeTakesTheOffsetOfItsOwnDate()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                // 2024-07-01 16:00 UTC falls in summer time (UTC-4), not the epoch's UTC-5.
+                Assert.Equal(new DateTime(2024, 7, 1, 12, 0, 0), global::Module1.UnixTimeToLocalDateTime(1719849600));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
