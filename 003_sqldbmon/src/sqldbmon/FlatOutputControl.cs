@@ -331,7 +331,7 @@ namespace sqldbmon {
         /// </summary>
         public void SaveOutput(string fileName) {
             try {
-                StreamWriter writer = new StreamWriter(fileName, false, Encoding.UTF8);
+                using StreamWriter writer = new StreamWriter(fileName, false, Encoding.UTF8);
                 // RichTextBox stores line breaks as a lone "\n"; widening each one to
                 // Environment.NewLine ("\r\n" on Windows) gives the saved file normal Windows line
                 // endings.

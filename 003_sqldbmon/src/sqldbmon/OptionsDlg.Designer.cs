@@ -549,7 +549,7 @@ namespace sqldbmon
 			string strLogFolder = lblLocalAppData.Text;
 			if (System.IO.Directory.Exists(strLogFolder))
 			{
-				Process folderOpener=new Process();
+				using Process folderOpener=new Process();
 				folderOpener.StartInfo.FileName = strLogFolder;
 				folderOpener.StartInfo.UseShellExecute = true;
 				SupportBundleDlg.UseDesktopOpener(folderOpener.StartInfo);
@@ -563,7 +563,7 @@ namespace sqldbmon
 		//
 		public static bool ModifyOptions(IWin32Window owner)
 		{
-			OptionsDlg dialog = new OptionsDlg();
+			using OptionsDlg dialog = new OptionsDlg();
 			dialog.ReadOptions();
 			if (dialog.ShowDialog(owner)==DialogResult.OK)
 			{

@@ -179,7 +179,7 @@ namespace sqldbmon
 		/// </summary>
 		public static OracleServerSession ChooseSession(IWin32Window owner, List<OracleServerSession> sessions, int currentSessionID, DateTime currentSessionLoginTime)
 		{
-			OraSrvChooseSessionDlg dlg = new OraSrvChooseSessionDlg();
+			using OraSrvChooseSessionDlg dlg = new OraSrvChooseSessionDlg();
 			OracleServerSession result = null;
 			// Set these fields before ShowDialog, because the Load handler fills the list from
 			// m_Sessions.

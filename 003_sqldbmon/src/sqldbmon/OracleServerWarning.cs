@@ -150,7 +150,7 @@ namespace sqldbmon
         )
         {
             // Create dialog
-            OracleServerWarning dlg = new OracleServerWarning();
+            using OracleServerWarning dlg = new OracleServerWarning();
 
             // If the user has already confirmed that he wants to
             // continue with Oracle server monitoring and doesn't want to

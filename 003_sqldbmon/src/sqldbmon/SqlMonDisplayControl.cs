@@ -578,6 +578,7 @@ namespace sqldbmon
                     global::Module1.smipc_close_connection((uint)pid);
                     // Entry not found or entry is not active
                     tbcHost.TabPages.Remove(tabPg);
+                    tabPg.Dispose();
                 }
 
                 {
