@@ -497,11 +497,11 @@ namespace TFSWorkItemLink
                         }
 
                         string idValues = WorkItemIDs;
-                        // int.Parse throws on an empty or non-numeric entry, and a null
-                        // WorkItemIDs throws as well. An empty string splits to [""] and also
-                        // throws. Nothing in this method catches these exceptions, so they reach
-                        // the caller.
-                        int[] workItemIDs = Array.ConvertAll<string, int>(idValues.Split(','), new Converter<string, int>(int.Parse));
+                        // Empty entries are skipped, so an empty string checks in with no work
+                        // items. int.Parse throws on a non-numeric entry, and a null WorkItemIDs
+                        // throws as well. Nothing in this method catches these exceptions, so they
+                        // reach the caller.
+                        int[] workItemIDs = Array.ConvertAll<string, int>(idValues.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), new Converter<string, int>(int.Parse));
                         atc = Math.Max(1, workItemIDs.Length);
                         Array workItemInfo = Array.CreateInstance(WorkItemCheckinInfoType, atc);
                         var workItemStoreLocal = workItemStore;
@@ -623,7 +623,7 @@ namespace TFSWorkItemLink
             }
             catch (Exception ex)
             {
-                lastError = string.Format("Error linking Work Item Id: {0} to Changeset Id: {1} in TFSWorkitemLink.dll : " + ex.Message, WorkItemID, ChangeSetID);
+                lastError = string.Format("Error linking Work Item Id: {0} to Changeset Id: {1} in TFSWorkitemLink.dll : {2}", WorkItemID, ChangeSetID, ex.Message);
                 return -1;
             }
         }
@@ -871,7 +871,7 @@ namespace TFSWorkItemLink
             }
             catch (Exception ex)
             {
-                lastError = string.Format("Error unlinking Work Item Id: {0} from Changeset Id: {1} in TFSWorkitemLink.dll : " + ex.Message, WorkItemID, ChangeSetID);
+                lastError = string.Format("Error unlinking Work Item Id: {0} from Changeset Id: {1} in TFSWorkitemLink.dll : {2}", WorkItemID, ChangeSetID, ex.Message);
                 return -1;
             }
         }
