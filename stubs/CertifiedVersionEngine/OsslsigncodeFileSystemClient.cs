@@ -1,7 +1,8 @@
 // Stand-in for Authenticode and expand.exe: the cab's signature and chain are checked with
 // osslsigncode against a trusted-roots file, and the cab is unpacked with cabextract. The rule is
-// FileSystemClient's: Verified only for a trusted chain whose signer subject holds the vendor
-// organisation. Every other call goes to the real FileSystemClient.
+// FileSystemClient's: Verified only for content that matches its signature and a trusted chain
+// whose signer subject holds the vendor organisation. Every other call goes to the real
+// FileSystemClient.
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
