@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using CertifiedVersionEngine.DataModel.Utils;
 using CertifiedVersionEngine.DataModel.Validators;
 using Newtonsoft.Json;
 
@@ -14,8 +15,8 @@ namespace CertifiedVersionEngine.DataModel
         /// There must be one Any/Any entry to fall back on, and no model and type pair may repeat.
         /// </summary>
         [Required]
-        [ValidateDefaultPolicyProcedure(ErrorMessage = "'Procedures' must have a default procedure, i.e. one where LicenseModel = Any and LicenseType = Any")]
-        [ValidateDistinctPolicyProcedure(ErrorMessage = "'Procedures' must not contain duplicate entries for any license model and license type combination")]
+        [ValidateDefaultPolicyProcedure(ErrorMessage = Constants.ProceduresDefaultLicenseTypeErrorMessage)]
+        [ValidateDistinctPolicyProcedure(ErrorMessage = Constants.ProceduresDistinctLicenseTypesErrorMessage)]
         [ValidateCollection]
         [JsonProperty(PropertyName = "procedures")]
         public IEnumerable<PolicyProcedure> Procedures { get; set; }

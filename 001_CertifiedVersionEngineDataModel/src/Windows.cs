@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
+using CertifiedVersionEngine.DataModel.Utils;
 using Newtonsoft.Json;
 
 namespace CertifiedVersionEngine.DataModel
@@ -12,7 +13,7 @@ namespace CertifiedVersionEngine.DataModel
     public class Windows : OperatingSystem
     {
         [Required]
-        [Range(minimum: 5, maximum: uint.MaxValue, ErrorMessage = "'MajorVersionNumber' must be greater than or equal to 5")]
+        [Range(minimum: 5, maximum: uint.MaxValue, ErrorMessage = Constants.WindowsMajorVersionNumberRangeErrorMessage)]
         public uint MajorVersionNumber { get; set; }
 
         [Required]

@@ -21,13 +21,7 @@ namespace CertifiedVersionEngine.DataModel.Utils
         public const string NoWorkflowsErrorMessage = "'{0}' cannot be null or empty";
         public const string NoRulesErrorMessage = "Workflow 'Rules' cannot be null or empty";
         public const string WindowsMajorVersionNumberRangeErrorMessage = "'MajorVersionNumber' must be greater than or equal to 5";
-        /// <summary>
-        /// Must stay equal to PolicyFailAction.GetActionName.
-        /// </summary>
         public const string PolicyFailActionName = "PolicyFail";
-        /// <summary>
-        /// Must stay equal to PolicyFailAction.GetContextName.
-        /// </summary>
         public const string PolicyFailActionContext = "policyFailProcedures";
     }
 }

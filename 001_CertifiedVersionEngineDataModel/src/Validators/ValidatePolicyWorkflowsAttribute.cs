@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using CertifiedVersionEngine.DataModel.RulesEngine.Actions;
+using CertifiedVersionEngine.DataModel.Utils;
 using Newtonsoft.Json;
 using RulesEngine.Actions;
 using RulesEngine.Models;
@@ -24,24 +25,17 @@ namespace CertifiedVersionEngine.DataModel.Validators
             {
                 foreach (var workflow in ruleWorkflows)
                 {
-                    try
-                    {
-                        // Only a declared name passes, matched case-sensitively: numeric strings
-                        // and comma-joined names, which Enum.Parse takes, are refused.
-                        if (!Enum.IsDefined(WorkflowNameValidatorType(), workflow.WorkflowName))
-                        {
-                            throw new ArgumentException(workflow.WorkflowName);
-                        }
-                    }
-                    catch
+                    // Only a declared name passes, matched case-sensitively: a missing name,
+                    // numeric strings and comma-joined names, which Enum.Parse takes, are refused.
+                    if (workflow.WorkflowName == null || !Enum.IsDefined(WorkflowNameValidatorType(), workflow.WorkflowName))
                     {
                         // Stops at the first bad workflow, so only one error is ever reported.
-                        return new ValidationResult(ErrorMessage ?? $"'WorkflowName' \"{workflow.WorkflowName}\" must be one of \"{string.Join("\", \"", Enum.GetNames(WorkflowNameValidatorType()))}\"");
+                        return new ValidationResult(ErrorMessage ?? string.Format(Constants.InvalidWorkflowName, workflow.WorkflowName, string.Join("\", \"", Enum.GetNames(WorkflowNameValidatorType()))));
                     }
 
                     if (workflow.Rules == null || !workflow.Rules.Any())
                     {
-                        return new ValidationResult(ErrorMessage ?? "Workflow 'Rules' cannot be null or empty");
+                        return new ValidationResult(ErrorMessage ?? Constants.NoRulesErrorMessage);
                     }
 
                     var validate = ValidateRules(workflow.Rules);
@@ -53,7 +47,7 @@ namespace CertifiedVersionEngine.DataModel.Validators
             }
             else if (!AllowNullOrEmptyWorkflows())
             {
-                return new ValidationResult(ErrorMessage ?? $"'{validationContext.DisplayName}' cannot be null or empty");
+                return new ValidationResult(ErrorMessage ?? string.Format(Constants.NoWorkflowsErrorMessage, validationContext.DisplayName));
             }
 
             return ValidationResult.Success;

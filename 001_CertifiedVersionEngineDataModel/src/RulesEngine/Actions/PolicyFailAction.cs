@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using CertifiedVersionEngine.DataModel.Enums;
+using CertifiedVersionEngine.DataModel.Utils;
 using Newtonsoft.Json;
 using RulesEngine.Actions;
 using RulesEngine.Models;
@@ -18,15 +19,11 @@ namespace CertifiedVersionEngine.DataModel.RulesEngine.Actions
             _licenseType = licenseType;
         }
 
+        public static string GetActionName() => Constants.PolicyFailActionName;
         /// <summary>
-        /// Must equal Constants.PolicyFailActionName so registration and rule lookup use one name.
+        /// The key under which rules put the procedures JSON.
         /// </summary>
-        public static string GetActionName() => "PolicyFail";
-        /// <summary>
-        /// Must equal Constants.PolicyFailActionContext, the key under which rules put the
-        /// procedures JSON.
-        /// </summary>
-        public static string GetContextName() => "policyFailProcedures";
+        public static string GetContextName() => Constants.PolicyFailActionContext;
 
         public override ValueTask<object> Run(ActionContext context, RuleParameter[] ruleParameters)
         {
