@@ -3,7 +3,7 @@ namespace CertifiedVersionEngine.Configuration
     public static class WatchdogConfig
     {
         /// <summary>
-        /// Units are not stated here; the consumer defines them.
+        /// Seconds between the watchdog's checks of the triggering app's mutex.
         /// </summary>
         public const int TriggeringAppMutexCheckInterval = 3;
     }

@@ -34,7 +34,7 @@ namespace CertifiedVersionEngine.Controllers
         [Route("oscompliance")]
         public ComplianceResult CheckOsCompliance()
         {
-            var oscomplianceFunctionId = _usageDataService.FeatureEnterEvent(Feature.OsComplianceFunction);
+            var osComplianceFunctionId = _usageDataService.FeatureEnterEvent(Feature.OsComplianceFunction);
 
             OperatingSystem operatingSystem = _versionEngine.LoadOperatingSystemVersion();
             OperatingSystemWorkflow operatingSystemWorkflow = _versionEngine.LoadOperatingSystemWorkflow();
@@ -53,7 +53,7 @@ namespace CertifiedVersionEngine.Controllers
 
             // Skipped when loading or evaluation throws, leaving the enter event without a
             // matching exit.
-            _usageDataService.FeatureExitEvent(oscomplianceFunctionId, Feature.OsComplianceFunction);
+            _usageDataService.FeatureExitEvent(osComplianceFunctionId, Feature.OsComplianceFunction);
 
             // Null only when no policy has an OS section at all.
             return result ?? new ComplianceResult

@@ -42,11 +42,10 @@ namespace CertifiedVersionEngine.FileSystem
                 using var certificate = X509Certificate.CreateFromSignedFile(filePath);
                 using var certificate2 = new X509Certificate2(certificate);
 
-                var x509Chain = new X509Chain();
+                using var chain = new X509Chain();
                 // Expired or not-yet-valid certificates still count as trusted, so older signed
                 // policy files keep verifying after their signing certificate lapses.
-                x509Chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
-                using var chain = x509Chain;
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
                 var isTrusted = chain.Build(certificate2);
                 // The chain is recorded even when Build fails, so the log shows how far it got.
                 foreach (var chainElement in chain.ChainElements)
@@ -79,7 +78,7 @@ namespace CertifiedVersionEngine.FileSystem
                     }
                     else
                     {
-                        result.Message = $"File not signed by Example Vendor.";
+                        result.Message = "File not signed by Example Vendor.";
                     }
                 }
             }

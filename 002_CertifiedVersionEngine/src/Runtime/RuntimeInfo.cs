@@ -46,7 +46,7 @@ namespace CertifiedVersionEngine.Runtime
                 return Architecture.X86;
             }
 
-            throw new System.InvalidOperationException($"Unsupported architecture.");
+            throw new System.InvalidOperationException("Unsupported architecture.");
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace CertifiedVersionEngine.Runtime
                 return OSPlatform.OSX;
             }
 
-            throw new System.InvalidOperationException($"Unsupported platform.");
+            throw new System.InvalidOperationException("Unsupported platform.");
         }
     }
 }

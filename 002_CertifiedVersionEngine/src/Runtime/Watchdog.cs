@@ -75,14 +75,14 @@ namespace CertifiedVersionEngine.Runtime
                     // cleanup below still runs.
                     try
                     {
-                        await Task.Delay(TimeSpan.FromSeconds(3.0), stoppingToken);
+                        await Task.Delay(TimeSpan.FromSeconds(WatchdogConfig.TriggeringAppMutexCheckInterval), stoppingToken);
                     }
                     catch (OperationCanceledException)
                     {
                     }
                 }
 
-                Log.Debug($"CertifiedVersionEngine.exe will shut down.");
+                Log.Debug("CertifiedVersionEngine.exe will shut down.");
 
                 // The file is removed before the mutex is released so no other process sees a free
                 // mutex alongside a stale file.
@@ -92,7 +92,7 @@ namespace CertifiedVersionEngine.Runtime
 
                 // Environment.Exit ends the process here; the finally block is reached only when
                 // an exception escapes.
-                _shutdown.Exit(0);
+                _shutdown.Exit((int)ExitCode.Ok);
             }
             finally
             {

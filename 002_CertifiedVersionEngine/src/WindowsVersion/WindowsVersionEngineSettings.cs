@@ -13,11 +13,10 @@ namespace CertifiedVersionEngine.WindowsVersion
             Microsoft.Win32.RegistryHive.LocalMachine;
 
         /// <summary>
-        /// Relative to the local machine hive; the two literals join into one path with a single
-        /// separator.
+        /// Relative to the local machine hive.
         /// </summary>
         public static string WindowsCurrentVersionRegistrySubKey { get; } =
-            @"SOFTWARE\Microsoft\" + @"Windows NT\CurrentVersion";
+            @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
 
         /// <summary>
         /// Mixes DWORD and string value names, so a reader must use the matching typed class below
