@@ -12,10 +12,10 @@ internal partial class Module1
 	internal static uint WM_BRING_TO_FRONT() => NativeHost.WM_BRING_TO_FRONT();
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_dump_core(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_dump_core(p0, p1);
+	internal unsafe static int pcbs_dump_core(sm_procentry_t* entry, win32_errdesc_t* error) => NativeHost.pcbs_dump_core(entry, error);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_scan_for_processes(sm_procentry_t* p0, uint p1, int p2, uint* p3, win32_errdesc_t* p4) => NativeHost.pcbs_scan_for_processes(p0, p1, p2, p3, p4);
+	internal unsafe static int pcbs_scan_for_processes(sm_procentry_t* list, uint capacity, int showAll, uint* count, win32_errdesc_t* error) => NativeHost.pcbs_scan_for_processes(list, capacity, showAll, count, error);
 
 	[DllImport("kernel32.dll", EntryPoint = "LocalFree", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -23,7 +23,7 @@ internal partial class Module1
 	internal unsafe static extern void* LocalFree(void* p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_deinstrument(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_deinstrument(p0, p1);
+	internal unsafe static int pcbs_deinstrument(sm_procentry_t* entry, win32_errdesc_t* error) => NativeHost.pcbs_deinstrument(entry, error);
 
 	[SuppressUnmanagedCodeSecurity]
 	internal static void smipc_finalize() => NativeHost.smipc_finalize();
@@ -33,16 +33,16 @@ internal partial class Module1
 	internal unsafe static extern void split_path(char* p0, char* p1, uint p2, char* p3, uint p4);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static void smipc_close_connection(uint p0) => NativeHost.smipc_close_connection(p0);
+	internal static void smipc_close_connection(uint pid) => NativeHost.smipc_close_connection(pid);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_start_monitoring(sm_procentry_t* p0, log_level_e p1, int p2, win32_errdesc_t* p3) => NativeHost.pcbs_start_monitoring(p0, p1, p2, p3);
+	internal unsafe static int pcbs_start_monitoring(sm_procentry_t* entry, log_level_e level, int server, win32_errdesc_t* error) => NativeHost.pcbs_start_monitoring(entry, level, server, error);
 
 	[SuppressUnmanagedCodeSecurity]
 	internal static int IsXpertEnabled() => NativeHost.IsXpertEnabled();
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static int smipc_exists(uint p0) => NativeHost.smipc_exists(p0);
+	internal static int smipc_exists(uint pid) => NativeHost.smipc_exists(pid);
 
 	[DllImport("msvcrt.dll", EntryPoint = "tolower", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -60,10 +60,10 @@ internal partial class Module1
 	internal unsafe static extern uint GetTempPathW(uint p0, char* p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_stop_monitoring(sm_procentry_t* p0, win32_errdesc_t* p1) => NativeHost.pcbs_stop_monitoring(p0, p1);
+	internal unsafe static int pcbs_stop_monitoring(sm_procentry_t* entry, win32_errdesc_t* error) => NativeHost.pcbs_stop_monitoring(entry, error);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int pcbs_launch_process(char* p0, char* p1, uint* p2, log_level_e p3, win32_errdesc_t* p4) => NativeHost.pcbs_launch_process(p0, p1, p2, p3, p4);
+	internal unsafe static int pcbs_launch_process(char* exeName, char* arguments, uint* pid, log_level_e level, win32_errdesc_t* error) => NativeHost.pcbs_launch_process(exeName, arguments, pid, level, error);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -78,7 +78,7 @@ internal partial class Module1
 	internal unsafe static extern int wcsnicmp(char* p0, char* p1, uint p2);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int save_process_list(char* p0, a.ad* p1, uint p2, win32_errdesc_t* p3) => NativeHost.save_process_list(p0, p1, p2, p3);
+	internal unsafe static int save_process_list(char* fileName, sm_procentry_t* list, uint count, win32_errdesc_t* error) => NativeHost.save_process_list(fileName, list, count, error);
 
 	[DllImport("user32.dll", EntryPoint = "SetForegroundWindow", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -94,10 +94,10 @@ internal partial class Module1
 	internal unsafe static extern int OraCharsetToUtf16(sbyte* p0, uint p1, char* p2, uint p3, short p4);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static int check_installation_integrity(win32_errdesc_t* p0) => NativeHost.check_installation_integrity(p0);
+	internal unsafe static int check_installation_integrity(win32_errdesc_t* error) => NativeHost.check_installation_integrity(error);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static uint check_dual_running(win32_errdesc_t* p0) => NativeHost.check_dual_running(p0);
+	internal unsafe static uint check_dual_running(win32_errdesc_t* error) => NativeHost.check_dual_running(error);
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -152,7 +152,7 @@ internal partial class Module1
 	internal unsafe static extern void* @new(uint p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	internal static void OptInReactive([MarshalAs(UnmanagedType.U1)] bool p0) => NativeHost.OptInReactive(p0);
+	internal static void OptInReactive([MarshalAs(UnmanagedType.U1)] bool optIn) => NativeHost.OptInReactive(optIn);
 
 	[SuppressUnmanagedCodeSecurity]
 	internal static void StopReactive() => NativeHost.StopReactive();
@@ -204,7 +204,7 @@ internal partial class Module1
 		mainForm.BeginInvoke(new SqlMonEventSessionStartDispatcherDelegate(mainForm.DispatchSessionStart), new object[]
 		{
 			(int)pid,
-			(IntPtr)((void*)login_info)
+			(IntPtr)login_info
 		});
 	}
 
@@ -218,7 +218,7 @@ internal partial class Module1
 		mainForm.BeginInvoke(new SqlMonEventSessionEndDispatcherDelegate(mainForm.DispatchSessionEnd), new object[]
 		{
 			(int)pid,
-			(IntPtr)((void*)logout_info)
+			(IntPtr)logout_info
 		});
 	}
 
@@ -247,7 +247,7 @@ internal partial class Module1
 	internal static DateTime UnixTimeToLocalDateTime(int timestamp)
 	{
 		DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-		return TimeZoneInfo.ConvertTimeFromUtc(dateTime.AddSeconds((double)timestamp), TimeZoneInfo.Local);
+		return TimeZoneInfo.ConvertTimeFromUtc(dateTime.AddSeconds(timestamp), TimeZoneInfo.Local);
 	}
 
 	/// <summary>
@@ -260,16 +260,8 @@ internal partial class Module1
 		{
 			return 1;
 		}
-		DateTime loginTime2 = s2.GetLoginTime();
-		DateTime loginTime1 = s1.GetLoginTime();
-		int num = -1;
-		// When s1 is not later it must be equal, because the earlier case already returned. ~(-1)
-		// is 0, which marks a tie.
-		if (!(loginTime1 > loginTime2))
-		{
-			num = ~num;
-		}
-		return num;
+		// When s1 is not later it must be equal, because the earlier case already returned.
+		return s1.GetLoginTime() > s2.GetLoginTime() ? -1 : 0;
 	}
 
 	/// <summary>
@@ -278,21 +270,10 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void ParseBoolean(string s, int* value)
 	{
-		int num;
 		bool parsed;
 		if (bool.TryParse(s, out parsed))
 		{
-			int num2;
-			if (!parsed)
-			{
-				num2 = 0;
-			}
-			else
-			{
-				num2 = 1;
-			}
-			num = num2;
-			*value = num;
+			*value = parsed ? 1 : 0;
 			return;
 		}
 		*value = 0;
@@ -305,16 +286,14 @@ internal partial class Module1
 	internal unsafe static void ParseInteger(string s, int* value)
 	{
 		int parsed;
-		int result;
 		if (!int.TryParse(s, out parsed))
 		{
-			result = 0;
+			*value = 0;
 		}
 		else
 		{
-			result = parsed;
+			*value = parsed;
 		}
-		*value = result;
 	}
 
 	/// <summary>
@@ -328,11 +307,11 @@ internal partial class Module1
 		// 1.5. A string holding both, such as "1,234.5", ends up with two decimal separators,
 		// fails to parse and yields 0.
 		string normalized = (s ?? string.Empty).Replace(".", numberFormat.NumberDecimalSeparator).Replace(",", numberFormat.NumberDecimalSeparator);
-		double num;
+		double parsed;
 		// Uses the current culture. Null input reads as empty text, which fails and writes 0.
-		if (double.TryParse(normalized, out num))
+		if (double.TryParse(normalized, out parsed))
 		{
-			*value = num;
+			*value = parsed;
 			return;
 		}
 		*value = 0.0;
@@ -341,12 +320,12 @@ internal partial class Module1
 	/// <summary>
 	/// Whether usage data is being collected; changed only through QuestRISetEnabled.
 	/// </summary>
-	internal static bool ov;
+	internal static bool reactiveEnabled;
 
 	/// <summary>
 	/// Opts in to usage data and starts its collection.
 	/// </summary>
-	internal static void vi([MarshalAs(UnmanagedType.U1)] bool aValue)
+	internal static void EnableReactive([MarshalAs(UnmanagedType.U1)] bool aValue)
 	{
 		OptInReactive(aValue);
 		StartReactive();
@@ -355,7 +334,7 @@ internal partial class Module1
 	/// <summary>
 	/// Stops usage data collection.
 	/// </summary>
-	internal static void vj()
+	internal static void DisableReactive()
 	{
 		StopReactive();
 	}
@@ -365,49 +344,40 @@ internal partial class Module1
 	/// </summary>
 	internal static int QuestRIGetEnabled()
 	{
-		int result;
-		if (ov)
-		{
-			result = 1;
-		}
-		else
-		{
-			result = 0;
-		}
-		return result;
+		return reactiveEnabled ? 1 : 0;
 	}
 
 	/// <summary>
 	/// Runs the switch when the requested state differs from the stored one. It also runs whenever
 	/// IsInternetAvailable returns false, even if the state is unchanged. The stored flag is
-	/// updated only after vj or vi has been called.
+	/// updated only after DisableReactive or EnableReactive has been called.
 	/// </summary>
 	internal static void QuestRISetEnabled([MarshalAs(UnmanagedType.U1)] bool aValue)
 	{
-		if (aValue != ov || !IsInternetAvailable())
+		if (aValue != reactiveEnabled || !IsInternetAvailable())
 		{
-			// false calls vj and true calls vi, passing the new value.
+			// false calls DisableReactive and true calls EnableReactive, passing the new value.
 			if (!aValue)
 			{
-				vj();
+				DisableReactive();
 			}
 			else
 			{
-				vi(aValue);
+				EnableReactive(aValue);
 			}
-			ov = aValue;
+			reactiveEnabled = aValue;
 		}
 	}
 
 	/// <summary>
-	/// Calls vj only while the flag is set. Unlike QuestRISetEnabled, this leaves the flag
+	/// Calls DisableReactive only while the flag is set. Unlike QuestRISetEnabled, this leaves the flag
 	/// unchanged.
 	/// </summary>
 	internal static void QuestRIStop()
 	{
-		if (ov)
+		if (reactiveEnabled)
 		{
-			vj();
+			DisableReactive();
 		}
 	}
 

@@ -1,10 +1,3 @@
-// The four names of the native process list entry are one type: the list is an array of these
-// 5248-byte entries.
-global using sm_procinfo_t = sqldbmon.sm_procentry_t;
-global using sm_proclist_t = sqldbmon.sm_procentry_t;
-global using sm_proclist_param_t = sqldbmon.sm_procentry_t;
-global using ProcessEntry = sqldbmon.sm_procentry_t;
-
 using System.Runtime.InteropServices;
 
 namespace sqldbmon
@@ -21,9 +14,9 @@ namespace sqldbmon
     }
 
     /// <summary>
-    /// One process of the native process list. The managed code reads the port records at +1572
-    /// (seven of 524 bytes; a first int32 of 256 marks an Oracle server), their count at +5240 and
-    /// the monitoring flag at +5244.
+    /// One process of the native process list, an array of these 5248-byte entries. The managed
+    /// code reads the port records at +1572 (seven of 524 bytes; a first int32 of 256 marks an
+    /// Oracle server), their count at +5240 and the monitoring flag at +5244.
     /// </summary>
     [StructLayout(LayoutKind.Explicit, Size = 5248)]
     public unsafe struct sm_procentry_t
@@ -85,16 +78,6 @@ namespace sqldbmon
 namespace std
 {
     public struct fk
-    {
-    }
-}
-
-namespace a
-{
-    /// <summary>
-    /// The process list as save_process_list takes it; only used through pointers.
-    /// </summary>
-    public struct ad
     {
     }
 }

@@ -11,11 +11,11 @@ namespace sqldbmon
 	public partial class MainForm
 	{
 		/// <summary>
-		/// Capacity of the native process list, in 5248-byte entries.
+		/// Capacity of the native process list, in entries.
 		/// </summary>
 		private const int MaxProcesses = 4096;
 
-		private static unsafe sm_proclist_t* m_ProcList = null;
+		private static unsafe sm_procentry_t* m_ProcList = null;
 
 		public MainForm()
 		{
@@ -45,12 +45,12 @@ namespace sqldbmon
 		/// The native process list, allocated once and zeroed; its entries stay valid until the next
 		/// scan.
 		/// </summary>
-		private unsafe sm_proclist_t* get_proclist()
+		private unsafe sm_procentry_t* get_proclist()
 		{
 			if (m_ProcList == null)
 			{
-				int size = MaxProcesses * sizeof(sm_proclist_t);
-				m_ProcList = (sm_proclist_t*)Marshal.AllocHGlobal(size);
+				int size = MaxProcesses * sizeof(sm_procentry_t);
+				m_ProcList = (sm_procentry_t*)Marshal.AllocHGlobal(size);
 				for (int i = 0; i < size; i++)
 				{
 					((byte*)m_ProcList)[i] = 0;
@@ -65,7 +65,7 @@ namespace sqldbmon
 		/// </summary>
 		private unsafe void PopulateListView()
 		{
-			sm_proclist_t* procList = get_proclist();
+			sm_procentry_t* procList = get_proclist();
 			string selectedPid = lvwProcesses.SelectedItems.Count != 0 ? lvwProcesses.SelectedItems[0].SubItems[3].Text : null;
 			win32_errdesc_t error;
 			uint count = 0;
@@ -174,7 +174,7 @@ namespace sqldbmon
 		/// </summary>
 		private unsafe void DeinstrumentAll()
 		{
-			sm_proclist_t* procList = get_proclist();
+			sm_procentry_t* procList = get_proclist();
 			for (int i = 0; i < m_ProcCount; i++)
 			{
 				sm_procentry_t* entry = procList + i;

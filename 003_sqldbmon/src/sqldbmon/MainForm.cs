@@ -808,11 +808,10 @@ namespace sqldbmon
 
         private unsafe sm_procentry_t* get_active_entry()
         {
-            sm_proclist_t* procList = this.get_proclist();
-            // Each row's Tag holds an index into the native process list, whose entries are 5248
-            // bytes apart; for example Tag 3 points at procList + 15744. A null return only ever
+            sm_procentry_t* procList = this.get_proclist();
+            // Each row's Tag holds an index into the native process list. A null return only ever
             // means no row is selected, and a Tag past the last entry is not checked here.
-            return this.lvwProcesses.SelectedItems.Count != 0 ? (sm_procentry_t*)((byte*)procList + Convert.ToInt32(this.lvwProcesses.SelectedItems[0].Tag) * 5248) : null;
+            return this.lvwProcesses.SelectedItems.Count != 0 ? procList + Convert.ToInt32(this.lvwProcesses.SelectedItems[0].Tag) : null;
         }
         public static MainForm GetMainForm()
         {
@@ -837,15 +836,13 @@ namespace sqldbmon
         }
 
         /// <summary>
-        /// The entry is read as raw bytes: a count at offset 5240 and a list of records starting at
-        /// offset 1572, each 524 bytes long. It returns true as soon as any record's leading int
-        /// equals 256, so a count of zero always gives false.
+        /// The entry's port records are read as raw bytes, each 524 bytes long. It returns true as
+        /// soon as any record's leading int equals 256, so a count of zero always gives false.
         /// </summary>
         private unsafe static bool IsOracleServer(sm_procentry_t* entry)
         {
-            byte* entryBytes = (byte*)entry;
-            uint count = *(uint*)(entryBytes + 5240);
-            byte* portList = entryBytes + 1572;
+            uint count = entry->port_count;
+            byte* portList = entry->ports;
 
             for (uint idx = 0; idx < count; idx++)
             {
@@ -854,7 +851,7 @@ namespace sqldbmon
                     return true;
                 }
                 // Moving to the next record adds the 524-byte stride; for example the third record
-                // starts at entry + 1572 + 2 * 524 = entry + 2620.
+                // starts at ports + 2 * 524.
                 portList += 524;
             }
 
@@ -872,12 +869,11 @@ namespace sqldbmon
             if (lvwProcesses.SelectedItems.Count != 0)
             {
                 ListViewItem selectedItem = lvwProcesses.SelectedItems[0];
-                sm_proclist_t* procList = this.get_proclist();
-                // This uses the same 5248-byte stride as get_active_entry. Monitoring is read from
-                // the int at offset 5244 of the entry, where nonzero means the process is being
-                // monitored.
-                sm_procentry_t* entry = (sm_procentry_t*)((byte*)procList + Convert.ToInt32(selectedItem.Tag) * 5248);
-                isMonitoring = entry != null && *(int*)((byte*)entry + 5244) != 0;
+                sm_procentry_t* procList = this.get_proclist();
+                // The entry is found as in get_active_entry; a nonzero monitoring flag means the
+                // process is being monitored.
+                sm_procentry_t* entry = procList + Convert.ToInt32(selectedItem.Tag);
+                isMonitoring = entry != null && entry->monitoring != 0;
             }
 
             btnStopMonitoring.Enabled = isMonitoring;
@@ -968,7 +964,7 @@ namespace sqldbmon
         }
         private unsafe void CreateSupportBundle()
         {
-            sm_proclist_t* procList = this.get_proclist();
+            sm_procentry_t* procList = this.get_proclist();
             // The bundle receives the raw native list pointer together with the shared process
             // count, so both must describe the same snapshot.
             SupportBundleDlg.GenerateSupportBundle(this, procList, m_ProcCount, new SupportBundleCollectOutputDelegate(FeedSupportBundleWithOutput));
@@ -1283,8 +1279,8 @@ namespace sqldbmon
         /// </summary>
         private unsafe void RemoveInactiveTabsHandler(object sender, EventArgs e)
         {
-            sm_proclist_t* procList = this.get_proclist();
-            m_DisplayControl.RemoveInactiveTabs((sm_proclist_param_t*)procList, m_ProcCount);
+            sm_procentry_t* procList = this.get_proclist();
+            m_DisplayControl.RemoveInactiveTabs(procList, m_ProcCount);
         }
 
         private void ToggleStayOnTopHandler(object sender, EventArgs e)

@@ -36,8 +36,8 @@ namespace sqldbmon
             try
             {
                 InitializeComponent();
-                // The IPC layer is set up only after the designer layout succeeds; Finalize makes
-                // the matching smipc_finalize call.
+                // The IPC layer is set up only after the designer layout succeeds; ReleaseResources
+                // makes the matching smipc_finalize call.
                 global::Module1.smipc_initialize();
                 m_DefaultTabIndex = 0;
                 initSucceeded = true;
@@ -54,7 +54,7 @@ namespace sqldbmon
         // * any managed component "container" that was created in InitializeComponents
         // * resources natively scoped within the methods of this class
 
-        private void Finalize()
+        private void ReleaseResources()
         {
             if (!(components == null))
             {
@@ -172,7 +172,7 @@ namespace sqldbmon
                 ISqlMonOutput outputControl = (ISqlMonOutput) pageControl;
                 // The output control reports its own access changes through this control's
                 // notifier, so listeners hear about changes from any page.
-                outputControl.DisplayAccessChanged = (DisplayControlAccessChangedDelegate) Delegate.Combine(outputControl.DisplayAccessChanged, (Delegate) new DisplayControlAccessChangedDelegate(NotifyDisplayAccessChange));
+                outputControl.DisplayAccessChanged = (DisplayControlAccessChangedDelegate) Delegate.Combine(outputControl.DisplayAccessChanged, new DisplayControlAccessChangedDelegate(NotifyDisplayAccessChange));
 
                 // Now add the tag to it
                 var pageTag = new ProcessPageTag(binaryName, (int) pid,
@@ -528,9 +528,9 @@ namespace sqldbmon
             {
                 return true;
             }
-            return (this.tbcHost.TabPages[0].Tag != null) ? true : false;
+            return this.tbcHost.TabPages[0].Tag != null;
         }
-        public unsafe void RemoveInactiveTabs(sm_procinfo_t* proclist, int count)
+        public unsafe void RemoveInactiveTabs(sm_procentry_t* proclist, int count)
         {
             int tabNo;
 
@@ -560,7 +560,7 @@ namespace sqldbmon
                     bool stillActive = false;
                     for (int listNo = 0; (listNo < count); listNo = (listNo + 1))
                     {
-                        sm_procinfo_t* entry = (proclist + listNo);
+                        sm_procentry_t* entry = proclist + listNo;
                         if (pid == entry->pid && entry->active != 0)
                         {
                             // Entry still active, keep it
@@ -592,7 +592,7 @@ namespace sqldbmon
                         bool stillActive = false;
                         for (int listNo2 = 0; (listNo2 < count); listNo2 = (listNo2 + 1))
                         {
-                            sm_procinfo_t* entry = (proclist + listNo2);
+                            sm_procentry_t* entry = proclist + listNo2;
                             if (pid == entry->pid && entry->active != 0)
                             {
                                 // Entry still active, do nothing
@@ -647,7 +647,7 @@ namespace sqldbmon
                 {
                     // Native finalization runs only on explicit disposal; the finalizer path only
                     // disposes the base control.
-                    Finalize();
+                    ReleaseResources();
                 }
                 finally
                 {

@@ -83,7 +83,7 @@ namespace sqldbmon
                 case SbStep.sbsProcessInformation:
                     fixed (char* fileName = m_ProcessesFileName)
                     {
-                        if (global::Module1.save_process_list(fileName, (a.ad*)m_ProcList, (uint)m_ProcCount, &error) == 0)
+                        if (global::Module1.save_process_list(fileName, m_ProcList, (uint)m_ProcCount, &error) == 0)
                         {
                             throw new IOException(new string(error.message));
                         }
@@ -91,7 +91,7 @@ namespace sqldbmon
                     files.Add(m_ProcessesFileName);
                     for (int i = 0; i < m_ProcCount; i++)
                     {
-                        ProcessEntry* entry = m_ProcList + i;
+                        sm_procentry_t* entry = m_ProcList + i;
                         if (entry->monitoring != 0)
                         {
                             string output = (string)Invoke(m_OutputCallback, (int)entry->pid);
@@ -105,7 +105,7 @@ namespace sqldbmon
                 case SbStep.sbsMemoryDumps:
                     for (int i = 0; i < m_ProcCount; i++)
                     {
-                        ProcessEntry* entry = m_ProcList + i;
+                        sm_procentry_t* entry = m_ProcList + i;
                         if (entry->monitoring != 0 && global::Module1.pcbs_dump_core(entry, &error) == 0)
                         {
                             throw new IOException(new string(error.message));

@@ -29,7 +29,7 @@ namespace sqldbmon
         /// Points into the caller's process array and is not copied here, so the array must stay
         /// valid until GenerateSupportBundle returns.
         /// </summary>
-        private unsafe ProcessEntry* m_ProcList;
+        private unsafe sm_procentry_t* m_ProcList;
         private int m_ProcCount;
         private string m_TargetDir;
         private string m_ZipFileName;
@@ -212,7 +212,7 @@ namespace sqldbmon
         public static unsafe void GenerateSupportBundle
         (
             System.Windows.Forms.IWin32Window owner
-            , ProcessEntry* proclist
+            , sm_procentry_t* proclist
             , int procCount
             , SupportBundleCollectOutputDelegate outputCallback
         )

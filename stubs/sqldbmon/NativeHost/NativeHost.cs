@@ -501,12 +501,12 @@ namespace sqldbmon
         /// Writes the process list, one tab-separated line an entry: pid, name, owner, path,
         /// command line, monitoring.
         /// </summary>
-        public static int save_process_list(char* fileName, a.ad* list, uint count, win32_errdesc_t* error)
+        public static int save_process_list(char* fileName, sm_procentry_t* list, uint count, win32_errdesc_t* error)
         {
             StringBuilder text = new StringBuilder("pid\tname\towner\tpath\tcommand line\tmonitoring" + Environment.NewLine);
             for (uint i = 0; i < count; i++)
             {
-                sm_procentry_t* entry = (sm_procentry_t*)list + i;
+                sm_procentry_t* entry = list + i;
                 text.AppendFormat("{0}\t{1}\t{2}\t{3}\t{4}\t{5}{6}", entry->pid, new string(entry->binary), new string(entry->owner),
                     new string(entry->path), new string(entry->cmdline), entry->monitoring != 0 ? "yes" : "no", Environment.NewLine);
             }
