@@ -42,8 +42,7 @@ public class ProcessPageTag
     /// </summary>
     public void ToggleOutput()
     {
-        var num = !m_OutputPaused ? 1 : 0;
-        m_OutputPaused = num != 0;
+        m_OutputPaused = !m_OutputPaused;
     }
 
     public bool OutputPaused()

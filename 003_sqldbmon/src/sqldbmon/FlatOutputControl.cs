@@ -34,9 +34,8 @@ namespace sqldbmon {
         }
 
         private void DisposeComponents() {
-            System.ComponentModel.Container container = this.components;
-            if (container != null) {
-                container.Dispose();
+            if (this.components != null) {
+                this.components.Dispose();
             }
         }
         #region InitializeComponent()
@@ -376,9 +375,9 @@ namespace sqldbmon {
         /// RichTextBox.Find has nothing to match otherwise.
         /// </summary>
         private void SetSearchAccess() {
-            bool flag = (!string.IsNullOrEmpty(this.txtFind.Text) && !string.IsNullOrEmpty(this.txtSQL.Text));
-            this.lblNext.Enabled = flag;
-            this.lblPrev.Enabled = flag;
+            bool canSearch = (!string.IsNullOrEmpty(this.txtFind.Text) && !string.IsNullOrEmpty(this.txtSQL.Text));
+            this.lblNext.Enabled = canSearch;
+            this.lblPrev.Enabled = canSearch;
         }
 
         /// <summary>
@@ -464,23 +463,23 @@ namespace sqldbmon {
             } else {
                 this.m_SearchEndPos = this.txtSQL.Text.Length;
             }
-            int num = this.txtSQL.Find(this.txtFind.Text, this.m_SearchStartPos, this.m_SearchEndPos, options);
-            if (num != -1) {
+            int matchStart = this.txtSQL.Find(this.txtFind.Text, this.m_SearchStartPos, this.m_SearchEndPos, options);
+            if (matchStart != -1) {
                 this.m_MatchFailed = false;
                 // Select raises SelectionChanged, whose handler moves the window to this match's
                 // start. The lines below then set the final bound.
-                this.txtSQL.Select(num, this.txtFind.Text.Length);
+                this.txtSQL.Select(matchStart, this.txtFind.Text.Length);
                 this.PrintPositions(this.m_SearchStartPos, this.m_SearchEndPos);
                 // Reverse: the next search must end before this match. Incremental forward: the
                 // window stays on the match start, so a longer search term can still match in
                 // place. Otherwise forward: skip past the match, e.g. a match at 10 for "abc"
                 // makes the next search start at 13.
                 if (this.m_Reverse) {
-                    this.m_SearchEndPos = num;
+                    this.m_SearchEndPos = matchStart;
                 } else if (initiatedByIncremental) {
-                    this.m_SearchStartPos = num;
+                    this.m_SearchStartPos = matchStart;
                 } else {
-                    this.m_SearchStartPos = this.txtFind.Text.Length + num;
+                    this.m_SearchStartPos = this.txtFind.Text.Length + matchStart;
                 }
             } else {
                 this.m_MatchFailed = true;

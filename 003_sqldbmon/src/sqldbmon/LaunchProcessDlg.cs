@@ -143,10 +143,9 @@ namespace sqldbmon
 
         private void Dispose_Nested()
         {
-            var container = components;
-            if (container != null)
+            if (components != null)
             {
-                container.Dispose();
+                components.Dispose();
             }
         }
 
@@ -160,32 +159,31 @@ namespace sqldbmon
             var argumentsList = new System.Collections.Generic.List<string>();
             LoadProcessesAndArguments(processesList, argumentsList);
             var dialog = new LaunchProcessDlg();
-            var num = 0;
+            var processIndex = 0;
             if (0 < processesList.Count)
             {
                 do
                 {
-                    dialog.cbxExeName.Items.Add(processesList[num]);
-                    num = num + 1;
-                } while (num < processesList.Count);
+                    dialog.cbxExeName.Items.Add(processesList[processIndex]);
+                    processIndex = processIndex + 1;
+                } while (processIndex < processesList.Count);
             }
 
-            var num2 = 0;
+            var argumentIndex = 0;
             if (0 < argumentsList.Count)
             {
                 do
                 {
-                    dialog.cbxArguments.Items.Add(argumentsList[num2]);
-                    num2 = num2 + 1;
-                } while (num2 < argumentsList.Count);
+                    dialog.cbxArguments.Items.Add(argumentsList[argumentIndex]);
+                    argumentIndex = argumentIndex + 1;
+                } while (argumentIndex < argumentsList.Count);
             }
 
             if (dialog.ShowDialog(owner) == DialogResult.OK)
             {
                 exeName = dialog.cbxExeName.Text.Trim();
-                var text = dialog.cbxArguments.Text.Trim();
-                cmdLineArgs = text;
-                SaveProcessArguments(exeName, text);
+                cmdLineArgs = dialog.cbxArguments.Text.Trim();
+                SaveProcessArguments(exeName, cmdLineArgs);
                 dialog.Dispose();
                 return true;
             }
@@ -202,7 +200,7 @@ namespace sqldbmon
         /// </summary>
         private static void RemoveListDuplicates(System.Collections.Generic.List<string> list)
         {
-            var num2 = 0;
+            var keptIndex = 0;
             if (0 >= list.Count - 1)
             {
                 return;
@@ -210,22 +208,22 @@ namespace sqldbmon
 
             do
             {
-                var num = list.Count - 1;
-                if (num > num2)
+                var laterIndex = list.Count - 1;
+                if (laterIndex > keptIndex)
                 {
                     do
                     {
-                        if (list[num2].Equals(list[num], StringComparison.OrdinalIgnoreCase))
+                        if (list[keptIndex].Equals(list[laterIndex], StringComparison.OrdinalIgnoreCase))
                         {
-                            list.RemoveAt(num);
+                            list.RemoveAt(laterIndex);
                         }
 
-                        num = num - 1;
-                    } while (num > num2);
+                        laterIndex = laterIndex - 1;
+                    } while (laterIndex > keptIndex);
                 }
 
-                num2 = num2 + 1;
-            } while (num2 < list.Count - 1);
+                keptIndex = keptIndex + 1;
+            } while (keptIndex < list.Count - 1);
         }
 
         /// <summary>
@@ -279,7 +277,7 @@ namespace sqldbmon
                     return;
                 }
 
-                for (var i = 0; i < list.Count && i < 5; i++)
+                for (var i = 0; i < list.Count && i < m_MaxFileEntries; i++)
                 {
                     streamWriter.WriteLine(list[i]);
                 }

@@ -12,10 +12,10 @@ namespace sqldbmon
         public static DateTime ConvertUnixTimeToDateTime(int unixTime)
         {
             // Get unix epoch date and time value
-            DateTime unixEpoch = new DateTime((long)621355968000000000L, DateTimeKind.Utc);
+            DateTime unixEpoch = new DateTime(621355968000000000L, DateTimeKind.Utc);
 
             // Convert unixTime value (which is in seconds) to ticks and add unix epoch ticks value
-            DateTime localDateTime = unixEpoch.AddTicks((long)unixTime * (long)10000000);
+            DateTime localDateTime = unixEpoch.AddTicks(unixTime * TimeSpan.TicksPerSecond);
 
             return localDateTime;
         }
@@ -46,10 +46,7 @@ namespace sqldbmon
         /// </summary>
         public static int CompareSessionLoginTimes(OracleServerSession sess1, OracleServerSession sess2)
         {
-            DateTime ret1 = sess1.GetLoginTime();
-            DateTime ret2 = sess2.GetLoginTime();
-
-            return DateUtils.DateCompare(ret1, ret2);
+            return DateUtils.DateCompare(sess1.GetLoginTime(), sess2.GetLoginTime());
         }
         public static DateTime ConvertUnixTime(int epoch)
         {

@@ -334,9 +334,8 @@ namespace sqldbmon
 
         private void DisposeComponents()
         {
-            System.ComponentModel.IContainer container = components;
-            if (container != null)
-                container.Dispose();
+            if (components != null)
+                components.Dispose();
         }
         private void NotifyDisplayAccessChange()
         {
@@ -444,9 +443,9 @@ namespace sqldbmon
         /// </summary>
         public unsafe void DeactivateSession(exch_logout_t* logout_info)
         {
-            int sessionID = (int)(*logout_info).session_id;
+            int sessionID = (int)logout_info->session_id;
             // The logout time is taken as Unix seconds, e.g. 86400 becomes 1970-01-02 00:00 UTC.
-            DateTime logoutTime = Module1.ConvertUnixTime((int)(*logout_info).logout_time);
+            DateTime logoutTime = Module1.ConvertUnixTime((int)logout_info->logout_time);
 
             DeactivateSession( sessionID, logoutTime );
         }
