@@ -182,10 +182,8 @@ namespace TFSWorkItemLink
                 // string library
                 try
                 {
-                    string workingString;
-                    workingString = string.Format(assemblyString, teamFoundationVersion);
                     // Load the assembly for the detected version
-                    assemblyInstance = Assembly.Load(workingString);
+                    assemblyInstance = Assembly.Load(string.Format(assemblyString, teamFoundationVersion));
                 }
                 catch (Exception loadException)
                 {
@@ -194,7 +192,7 @@ namespace TFSWorkItemLink
                     {
                         lastError += " : ";
                     }
-                    lastError += "Error loading assembly: " + string.Format(assemblyString, teamFoundationVersion) + " : " + loadException.Message; ;
+                    lastError += "Error loading assembly: " + string.Format(assemblyString, teamFoundationVersion) + " : " + loadException.Message;
                     assemblyInstance = null;
                 }
             }
@@ -426,19 +424,18 @@ namespace TFSWorkItemLink
         /// </summary>
         public int CheckInRevisionWithWorkItems(string FileNames, string WorkSpaceName, string UserName, string Comment, string WorkItemIDs, string CheckinNote, string PolicyOverrideInfo)
         {
-            int CheckInRevisionWithWorkItems = 0;
+            int changesetId = 0;
             int i = 0;
 
             // When not connected, 0 is returned and lastError is left unchanged.
             if (tfs != null && versionControlServer != null)
             {
-                dynamic sc = versionControlServer;
                 if (String.IsNullOrWhiteSpace(UserName))
                 {
                     // A blank user name falls back to the user the server authenticated.
-                    UserName = sc.AuthorizedUser;
+                    UserName = versionControlServer.AuthorizedUser;
                 }
-                var ws = sc.GetWorkspace(WorkSpaceName, UserName);
+                var ws = versionControlServer.GetWorkspace(WorkSpaceName, UserName);
                 dynamic pendingChanges = null;
                 dynamic checkinNote = null;
 
@@ -447,12 +444,10 @@ namespace TFSWorkItemLink
                     dynamic policyOverrideInfo = null;
 
                     string[] cwFiles = FileNames.Split(',');
-                    dynamic recTypeDynamic = recurseType;
                     // The enum types are known only at run time, so values are parsed from their
                     // names. "Full" recurses below each given path.
-                    var recurseOption = Enum.Parse(recTypeDynamic, "Full");
-                    dynamic wiCheckinActionType = wiAssociateType;
-                    dynamic defaultCheckinAction = Enum.Parse(wiCheckinActionType, "Associate");
+                    dynamic recurseOption = Enum.Parse(recurseType, "Full");
+                    dynamic defaultCheckinAction = Enum.Parse(wiAssociateType, "Associate");
                     bool NonBatched = false;
                     // Only pending changes under the listed paths are taken. When none match,
                     // nothing is checked in and 0 is returned.
@@ -471,8 +466,8 @@ namespace TFSWorkItemLink
                         string[] cwCheckinItems = cwCheckinNote.Split(',');
                         // Split on a non-null string always returns at least one element, so the
                         // array has one slot per entry. For example, "A=1,B" gives two slots.
-                        int atc = Math.Max(1, cwCheckinItems.Length);
-                        Array noteFieldValues = Array.CreateInstance(CheckInNoteFieldValueType, atc);
+                        int slotCount = Math.Max(1, cwCheckinItems.Length);
+                        Array noteFieldValues = Array.CreateInstance(CheckInNoteFieldValueType, slotCount);
                         if (cwCheckinItems.Length > 0)
                         {
                             i = 0;
@@ -496,22 +491,20 @@ namespace TFSWorkItemLink
                             checkinNote = Activator.CreateInstance(CheckInNoteType, new object[] { noteFieldValues });
                         }
 
-                        string idValues = WorkItemIDs;
                         // Empty entries are skipped, so an empty string checks in with no work
                         // items. int.Parse throws on a non-numeric entry, and a null WorkItemIDs
                         // throws as well. Nothing in this method catches these exceptions, so they
                         // reach the caller.
-                        int[] workItemIDs = Array.ConvertAll<string, int>(idValues.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), new Converter<string, int>(int.Parse));
-                        atc = Math.Max(1, workItemIDs.Length);
-                        Array workItemInfo = Array.CreateInstance(WorkItemCheckinInfoType, atc);
-                        var workItemStoreLocal = workItemStore;
+                        int[] workItemIDs = Array.ConvertAll<string, int>(WorkItemIDs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), new Converter<string, int>(int.Parse));
+                        slotCount = Math.Max(1, workItemIDs.Length);
+                        Array workItemInfo = Array.CreateInstance(WorkItemCheckinInfoType, slotCount);
                         i = 0;
                         // i advances only for items the store returns, so unresolved IDs leave
                         // null slots at the end. For example, "5,9" with only 5 found gives
                         // [info5, null].
                         foreach (int wiID in workItemIDs)
                         {
-                            var workItemInstance = workItemStoreLocal.GetWorkItem(wiID);
+                            var workItemInstance = workItemStore.GetWorkItem(wiID);
                             if (workItemInstance != null)
                             {
                                 object[] args = new object[] { workItemInstance, defaultCheckinAction };
@@ -532,7 +525,7 @@ namespace TFSWorkItemLink
                             {
                                 object[] args = new object[] { pendingChanges, UserName, Comment, checkinNote, workItemInfo, policyOverrideInfo };
                                 object result = checkInMethod.Invoke((object)ws, args);
-                                CheckInRevisionWithWorkItems = (int)result;
+                                changesetId = (int)result;
                             }
                             catch (Exception ex)
                             {
@@ -554,7 +547,7 @@ namespace TFSWorkItemLink
                     return 0;
                 }
             }
-            return CheckInRevisionWithWorkItems;
+            return changesetId;
         }
         /// <summary>
         /// Returns 1 when a new link is saved, WorkItemID when the link already exists, and -1 when
@@ -568,8 +561,8 @@ namespace TFSWorkItemLink
                 dynamic workItem = workItemStoreInstance.GetWorkItem(WorkItemID);
                 if (workItem != null)
                 {
-                    dynamic changeSetInstance = this.versionControlServer; // VersionControlServer
-                    dynamic changeSet = changeSetInstance.GetChangeset(ChangeSetID, true, true);
+                    dynamic versionControlServerInstance = this.versionControlServer; // VersionControlServer
+                    dynamic changeSet = versionControlServerInstance.GetChangeset(ChangeSetID, true, true);
                     if (changeSet != null)
                     {
                         Type artifactLinkIds = this.teamFoundationCommonAssembly.GetType("Microsoft.TeamFoundation.ArtifactLinkIds");
@@ -577,15 +570,15 @@ namespace TFSWorkItemLink
 
                         // The link type is looked up by its registered name, "Fixed in Changeset",
                         // and the changeset is identified by its artifact URI.
-                        dynamic targetResolutionState = workItemStoreInstance.RegisteredLinkTypes["Fixed in Changeset"];
+                        dynamic changesetLinkType = workItemStoreInstance.RegisteredLinkTypes["Fixed in Changeset"];
 
                         Type externalLinkType = this.teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.ExternalLink");
-                        object[] args = { targetResolutionState, changeSet.ArtifactUri.AbsoluteUri };
+                        object[] args = { changesetLinkType, changeSet.ArtifactUri.AbsoluteUri };
                         dynamic externalChangeSetLink = Activator.CreateInstance(externalLinkType, args);
                         if (externalChangeSetLink != null)
                         {
                             dynamic fixedInChangesetType = workItemStoreInstance.RegisteredLinkTypes["Fixed in Changeset"];
-                            dynamic linkedChangeSet = changeSetInstance.GetChangeset(ChangeSetID);
+                            dynamic linkedChangeSet = versionControlServerInstance.GetChangeset(ChangeSetID);
 
                             // Contains decides whether this link already exists. When it does, the
                             // work item is not saved again.
@@ -675,9 +668,9 @@ namespace TFSWorkItemLink
             if (!String.IsNullOrWhiteSpace(Filter))
             {
                 string[] FilterCondition = Filter.Split(',');
-                foreach (string Result in FilterCondition)
+                foreach (string condition in FilterCondition)
                 {
-                    sFilter = sFilter + " and " + Result;
+                    sFilter = sFilter + " and " + condition;
                 }
             }
 
@@ -695,12 +688,11 @@ namespace TFSWorkItemLink
             // These lines sit outside the try, so if initialization has not succeeded, the
             // resulting exceptions reach the caller instead of lastError.
             Type workItemStoreType = teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemStore");
-            Type coreFieldTypeInstance = teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.CoreField");
+            Type coreFieldType = teamFoundationWorkItemTrackingAssembly.GetType("Microsoft.TeamFoundation.WorkItemTracking.Client.CoreField");
             MethodInfo queryMethod = workItemStoreType.GetMethod("Query", new Type[] { typeof(String) });
             object[] queryArgs = new object[] { sFilter };
             System.Collections.IEnumerable items = (System.Collections.IEnumerable)queryMethod.Invoke((object)workItemStore, queryArgs);
 
-            dynamic coreFieldType = coreFieldTypeInstance;
             dynamic CoreFieldIdValue = Enum.Parse(coreFieldType, "Id");
             dynamic CoreFieldTitleValue = Enum.Parse(coreFieldType, "Title");
             dynamic CoreFieldProjectValue = Enum.Parse(coreFieldType, "TeamProject");
@@ -719,13 +711,12 @@ namespace TFSWorkItemLink
                     {
                         returnValue = returnValue + ",";
                     }
-                    dynamic Col1 = item;
-                    returnValue = returnValue + "\"" + Col1.Fields[CoreFieldIdValue].Value + "\t"
-                                 + Col1.Fields[CoreFieldTitleValue].Value + "\t"
-                                 + Col1.Fields[CoreFieldProjectValue].Value + "\t"
-                                 + Col1.Fields[CoreFieldWorkItemTypeValue].Value + "\t"
-                                 + Col1.Fields[CoreFieldStateValue].Value + "\t"
-                                 + Col1.Fields[CoreFieldAssignedToValue].Value + "\"";
+                    returnValue = returnValue + "\"" + item.Fields[CoreFieldIdValue].Value + "\t"
+                                 + item.Fields[CoreFieldTitleValue].Value + "\t"
+                                 + item.Fields[CoreFieldProjectValue].Value + "\t"
+                                 + item.Fields[CoreFieldWorkItemTypeValue].Value + "\t"
+                                 + item.Fields[CoreFieldStateValue].Value + "\t"
+                                 + item.Fields[CoreFieldAssignedToValue].Value + "\"";
                 }
                 return returnValue;
             }
@@ -740,26 +731,24 @@ namespace TFSWorkItemLink
         }
         public string GetWorkItems(string TeamProject, bool AllUsers)
         {
-            string returnValue = "";
-            string WorkItemIDs = "";
+            string filter = "";
             if (TeamProject.Length != 0 && TeamProject != "*")
             {
                 // select project
-                returnValue = "(System.TeamProject='" + TeamProject.Replace("'", "''") + "')";
+                filter = "(System.TeamProject='" + TeamProject.Replace("'", "''") + "')";
             }
             if (AllUsers == false)
             {
                 // add conditinal operatior AND if not first entry
-                if (returnValue.Length > 0)
+                if (filter.Length > 0)
                 {
-                    returnValue = returnValue + " and ";
+                    filter = filter + " and ";
                 }
                 // filter on user name
-                returnValue = returnValue + "(System.AssignedTo=@me)";
+                filter = filter + "(System.AssignedTo=@me)";
             }
-            // now get the work item IDs
-            WorkItemIDs = GetWorkItems(returnValue);
-            return WorkItemIDs;
+            // now get the work items
+            return GetWorkItems(filter);
         }
         public string LastError()
         {
@@ -780,9 +769,6 @@ namespace TFSWorkItemLink
             lastError = "";
             bool success = false;
 
-            // instatnce of TFSLib
-            var tfsWorkItem = this;
-
             try
             {
                 ValidateInstall();
@@ -794,16 +780,16 @@ namespace TFSWorkItemLink
                 if (success)
                 {
                     // success
-                    success = tfsWorkItem.loadTFSAssemblies();
+                    success = loadTFSAssemblies();
                 }
 
                 if (success)
                 {
                     // success - instantiate TFS objects
                     tfsConnectionURI = new Uri(URI);
-                    tfs = tfsWorkItem.InstanceOfTfsTeamProjectCollection();
-                    workItemStore = tfsWorkItem.InstanceOfWorkItemStore();
-                    versionControlServer = tfsWorkItem.InstanceOfVersionControlServer();
+                    tfs = InstanceOfTfsTeamProjectCollection();
+                    workItemStore = InstanceOfWorkItemStore();
+                    versionControlServer = InstanceOfVersionControlServer();
 
                     success = ((tfsConnectionURI != null) && (tfs != null) && (workItemStore != null) && (versionControlServer != null));
                 }

@@ -33,31 +33,26 @@ namespace TFSWorkItemLink
 
         public bool URLInitialized()
         {
-            var result = tfsWorkItem.URLInitialized();           
-            return result;
+            return tfsWorkItem.URLInitialized();
         }
 
         public int CheckInRevisionWithWorkItems(string FileNames, string WorkSpaceName, string UserName, string Comment, string WorkItemIDs, string CheckinNote, string PolicyOverrideInfo)
         {
-            var result = tfsWorkItem.CheckInRevisionWithWorkItems(FileNames, WorkSpaceName, UserName, Comment, WorkItemIDs, CheckinNote, PolicyOverrideInfo);
-            return result;
+            return tfsWorkItem.CheckInRevisionWithWorkItems(FileNames, WorkSpaceName, UserName, Comment, WorkItemIDs, CheckinNote, PolicyOverrideInfo);
         }
         public int LinkWorkItemToChangeset(int WorkItemID, int ChangeSetID, bool Resolve, string Comment)
         {
-            var result = tfsWorkItem.LinkWorkItemToChangeset(WorkItemID, ChangeSetID, Resolve,Comment);
-            return result;
+            return tfsWorkItem.LinkWorkItemToChangeset(WorkItemID, ChangeSetID, Resolve,Comment);
         }
 
         public string GetWorkItems(string TeamProject, bool AllUsers)
         {
-            var result = tfsWorkItem.GetWorkItems(TeamProject,AllUsers);
-            return result;
+            return tfsWorkItem.GetWorkItems(TeamProject,AllUsers);
         }
 
         public string GetWorkItems(string TeamProject, string Folder, string QueryName)
         {            
-            var result = tfsWorkItem.GetWorkItems(TeamProject, Folder, QueryName);
-            return result;
+            return tfsWorkItem.GetWorkItems(TeamProject, Folder, QueryName);
         }
 
         /// <summary>
@@ -66,37 +61,31 @@ namespace TFSWorkItemLink
         /// </summary>
         public string GetWorkItems(string Filter)
         {
-            var result = tfsWorkItem.GetWorkItems(Filter);
-            return result;
+            return tfsWorkItem.GetWorkItems(Filter);
         }
         public string LastError()
         {
-            var result = tfsWorkItem.LastError();
-            return result;
+            return tfsWorkItem.LastError();
         }
 
         public string ConnectionURI()
         {
-            var result = tfsWorkItem.ConnectionURI();
-            return result;
+            return tfsWorkItem.ConnectionURI();
         }
 
         public int InitializeURI(string URI)
         {
-            var result = tfsWorkItem.InitializeURI(URI);
-            return result;
+            return tfsWorkItem.InitializeURI(URI);
         }
 
         public int NewWorkItem()
         {
-            var result = tfsWorkItem.NewWorkItem();
-            return result;
+            return tfsWorkItem.NewWorkItem();
         }
 
         public int UnLinkWorkItemFromChangeset(int WorkItemID, int ChangeSetID)
         {
-            var result = tfsWorkItem.UnLinkWorkItemFromChangeset(WorkItemID, ChangeSetID);
-            return result;
+            return tfsWorkItem.UnLinkWorkItemFromChangeset(WorkItemID, ChangeSetID);
         }
     }
 }
