@@ -56,7 +56,9 @@ namespace DbClient
             var folder = Environment.GetEnvironmentVariable("SQLDBMON_CLIENTS") ?? Path.Combine(Path.GetTempPath(), "sqldbmon-clients");
             Directory.CreateDirectory(folder);
             var registration = Path.Combine(folder, Environment.ProcessId.ToString());
-            File.WriteAllText(registration, $"{(server ? "server" : "client")} {((IPEndPoint)listener.LocalEndpoint).Port}");
+            // Written aside and renamed, so the monitor never reads a registration before its port.
+            File.WriteAllText(registration + ".tmp", $"{(server ? "server" : "client")} {((IPEndPoint)listener.LocalEndpoint).Port}");
+            File.Move(registration + ".tmp", registration);
 
             var input = arguments.Count > 0 ? new StreamReader(arguments[0]) : Console.In;
             var session = 0;
