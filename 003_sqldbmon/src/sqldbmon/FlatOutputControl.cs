@@ -336,7 +336,6 @@ namespace sqldbmon {
                 // endings.
                 string text = this.txtSQL.Text.Replace("\n", Environment.NewLine);
                 writer.Write(text);
-                writer.Close();
             } catch (Exception exc) {
                 MessageBox.Show(exc.Message, "Error saving file", MessageBoxButtons.OK,
                                 MessageBoxIcon.Hand);
